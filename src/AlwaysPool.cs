@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Skeletomb
+{
+    public class AlwaysPool : MonoBehaviour, IAlwaysPool
+    {
+
+    }
+}

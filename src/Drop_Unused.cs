@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace Skeletomb
+{
+	public class Drop_Unused : MonoBehaviour, INotBatchable
+	{
+		private MoveablePoint groundPoint = new MoveablePoint();
+        
+		void OnEnable()
+		{
+			groundPoint.AutoLatch( transform.position );
+			transform.position = groundPoint.WorldPosition;
+		}
+
+		void LateUpdate()
+		{
+			if( groundPoint.latchTransform == null )
+				return;
+			transform.position = groundPoint.WorldPosition;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Skeletomb
+{
+    [RequireComponent(typeof(ParticleSystem))]
+    public class PlaybackParticles : MonoBehaviour
+    {
+    }
+}

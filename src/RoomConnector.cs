@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Skeletomb
+{
+  public class RoomConnector : MonoBehaviour
+  {
+  }
+}
