@@ -149,7 +149,7 @@ namespace Skeletomb
 		//NOTE: Handles all types of checks for entries that have 1x1 shapes.
 		public bool PlacementOK(int x, int y, PrefabEntry.Placements placement)
 		{
-			if (placement == PrefabEntry.Placements.Any)
+			if (placement == PrefabEntry.Placements.Anywhere)
 				return true;
 			
 			if (GetCollection (x, y) != null)

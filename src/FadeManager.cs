@@ -1,0 +1,7 @@
+namespace Skeletomb
+{
+	public class FadeManager : Singleton<FadeManager>
+	{
+		public CameraFader CameraFader;
+	}
+}

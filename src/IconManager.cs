@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Skeletomb
+{
+	public class IconManager : Singleton<IconManager>
+	{
+		public Sprite LabyrinthModeIcon;
+	}
+}

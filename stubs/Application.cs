@@ -1,0 +1,99 @@
+// Stand-in for UnityEngine's Application, Screen, SystemInfo, PlayerPrefs, Debug and RuntimePlatform: written from how src/ calls them.
+// Settings come from Host; PlayerPrefs live in a file under persistentDataPath (written by Save).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
+
+	public static class Application
+	{
+		public static bool isPlaying => true;
+		public static bool isEditor => Host.Platform == RuntimePlatform.OSXEditor || Host.Platform == RuntimePlatform.WindowsEditor || Host.Platform == RuntimePlatform.LinuxEditor;
+		public static RuntimePlatform platform => Host.Platform;
+		public static string version => Host.Version;
+
+		public static string persistentDataPath
+		{
+			get
+			{
+				string path = System.Environment.GetEnvironmentVariable( "SKELETOMB_DATA_PATH" );
+				path = string.IsNullOrEmpty( path ) ? Path.Combine( Path.GetTempPath(), "Skeletomb" ) : path;
+				Directory.CreateDirectory( path );
+				return path;
+			}
+		}
+
+		public static void OpenURL( string url ) => Host.OpenedUrls.Add( url );
+	}
+
+	public static class Screen
+	{
+		public static int width => Host.ScreenWidth;
+		public static int height => Host.ScreenHeight;
+	}
+
+	public static class SystemInfo
+	{
+		public static bool supportsImageEffects => true;
+	}
+
+	public static class Debug
+	{
+		public static void Log( object message ) { }
+
+		public static void LogWarning( object message ) { }
+
+		public static void LogError( object message ) => Console.Error.WriteLine( message );
+
+		public static void DrawLine( Vector3 start, Vector3 end, Color color = default( Color ), float duration = 0 ) { }
+	}
+
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, object> prefs;
+
+		static string FilePath => Path.Combine( Application.persistentDataPath, "PlayerPrefs.txt" );
+
+		// One line a key: type (i, f or s), key and value, tab-separated and escaped.
+		static Dictionary<string, object> Prefs
+		{
+			get
+			{
+				if( prefs != null )
+					return prefs;
+				prefs = new Dictionary<string, object>();
+				if( File.Exists( FilePath ) )
+					foreach( string line in File.ReadAllLines( FilePath ) )
+					{
+						string[] p = line.Split( '\t' );
+						string v = Uri.UnescapeDataString( p[ 2 ] );
+						prefs[ Uri.UnescapeDataString( p[ 1 ] ) ] = p[ 0 ] == "i" ? int.Parse( v, CultureInfo.InvariantCulture ) : p[ 0 ] == "f" ? float.Parse( v, CultureInfo.InvariantCulture ) : (object)v;
+					}
+				return prefs;
+			}
+		}
+
+		public static int GetInt( string key, int defaultValue = 0 ) => Prefs.TryGetValue( key, out object v ) && v is int i ? i : defaultValue;
+		public static float GetFloat( string key, float defaultValue = 0 ) => Prefs.TryGetValue( key, out object v ) && v is float f ? f : defaultValue;
+		public static string GetString( string key, string defaultValue = "" ) => Prefs.TryGetValue( key, out object v ) && v is string s ? s : defaultValue;
+		public static void SetInt( string key, int value ) => Prefs[ key ] = value;
+		public static void SetFloat( string key, float value ) => Prefs[ key ] = value;
+		public static void SetString( string key, string value ) => Prefs[ key ] = value;
+		public static bool HasKey( string key ) => Prefs.ContainsKey( key );
+		public static void DeleteKey( string key ) => Prefs.Remove( key );
+		public static void DeleteAll() => Prefs.Clear();
+
+		public static void Save()
+		{
+			var lines = new List<string>();
+			foreach( var kv in Prefs )
+				lines.Add( ( kv.Value is int ? "i" : kv.Value is float ? "f" : "s" ) + "\t" + Uri.EscapeDataString( kv.Key ) + "\t"
+					+ Uri.EscapeDataString( Convert.ToString( kv.Value, CultureInfo.InvariantCulture ) ) );
+			File.WriteAllLines( FilePath, lines );
+		}
+	}
+}

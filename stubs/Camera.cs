@@ -1,0 +1,182 @@
+// Stand-in for UnityEngine's rendering side (Camera, Light, Graphics, GUI, Gizmos, RenderSettings, QualitySettings,
+// UnityEngine.Rendering enums): written from how src/ calls them. Projection is real; drawing is plain (nothing is drawn).
+using System;
+
+namespace UnityEngine.Rendering
+{
+	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+
+	public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
+}
+
+namespace UnityEngine
+{
+	public enum LightType { Spot, Directional, Point, Area }
+
+	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+
+	public partial class Camera : Behaviour
+	{
+		public bool orthographic;
+		public float orthographicSize = 5;
+		public float fieldOfView = 60;
+		public Color backgroundColor = new Color( 0.19f, 0.3f, 0.47f, 0 );
+		public Rect rect = new Rect( 0, 0, 1, 1 );
+		public RenderTexture targetTexture;
+		float aspectSet;
+
+		public static Camera main
+		{
+			get
+			{
+				foreach( Camera c in FindObjectsOfType<Camera>() )
+					if( c.isActiveAndEnabled && c.CompareTag( "MainCamera" ) )
+						return c;
+				return null;
+			}
+		}
+
+		public Rect pixelRect
+		{
+			get
+			{
+				float w = targetTexture != null ? targetTexture.width : Host.ScreenWidth, h = targetTexture != null ? targetTexture.height : Host.ScreenHeight;
+				return new Rect( rect.x * w, rect.y * h, rect.width * w, rect.height * h );
+			}
+		}
+
+		public int pixelWidth { get { return (int)pixelRect.width; } }
+		public int pixelHeight { get { return (int)pixelRect.height; } }
+
+		public float aspect
+		{
+			get { return aspectSet > 0 ? aspectSet : pixelRect.width / pixelRect.height; }
+			set { aspectSet = value; }
+		}
+
+		public void CopyFrom( Camera other )
+		{
+			orthographic = other.orthographic;
+			orthographicSize = other.orthographicSize;
+			fieldOfView = other.fieldOfView;
+			backgroundColor = other.backgroundColor;
+			rect = other.rect;
+			targetTexture = other.targetTexture;
+			aspectSet = other.aspectSet;
+			transform.position = other.transform.position;
+			transform.rotation = other.transform.rotation;
+			gameObject.layer = other.gameObject.layer;
+		}
+
+		public Vector3 WorldToViewportPoint( Vector3 position )
+		{
+			Vector3 p = transform.InverseTransformDirection( position - transform.position );
+			float halfHeight = orthographic ? orthographicSize : p.z * (float)Math.Tan( fieldOfView * Math.PI / 360 );
+			return new Vector3( 0.5f + p.x / ( 2 * halfHeight * aspect ), 0.5f + p.y / ( 2 * halfHeight ), p.z );
+		}
+
+		public void Render()
+		{
+			if( targetTexture != null )
+				Array.Fill( targetTexture.pixels, backgroundColor );
+		}
+
+		// An enabled camera renders into its target each frame, after the updates.
+		void LateUpdate()
+		{
+			Render();
+		}
+	}
+
+	public partial class Light : Behaviour
+	{
+		public LightType type = LightType.Point;
+
+		public static Light[] GetLights( LightType type, int layer )
+		{
+			return Array.FindAll( FindObjectsOfType<Light>(), l => l.type == type && l.isActiveAndEnabled );
+		}
+	}
+
+	public static class Graphics
+	{
+		public static void Blit( Texture source, RenderTexture dest )
+		{
+			RenderTexture src = source as RenderTexture;
+			if( src == null || dest == null )
+				return;
+			for( int y = 0; y < dest.height; y++ )
+				for( int x = 0; x < dest.width; x++ )
+					dest.pixels[ y * dest.width + x ] = src.pixels[ y * src.height / dest.height * src.width + x * src.width / dest.width ];
+		}
+
+		public static void Blit( Texture source, RenderTexture dest, Material mat, int pass )
+		{
+			Blit( source, dest );
+		}
+
+		public static void DrawMesh( Mesh mesh, Matrix4x4 matrix, Material material, int layer )
+		{
+		}
+	}
+
+	public static class GUI
+	{
+		public static Color color = Color.white;
+
+		static GUI()
+		{
+			Host.OnReset += () => color = Color.white;
+		}
+
+		public static void DrawTexture( Rect position, Texture image, ScaleMode scaleMode = ScaleMode.StretchToFill )
+		{
+		}
+	}
+
+	public static class Gizmos
+	{
+		public static Color color;
+		public static Matrix4x4 matrix;
+
+		public static void DrawWireCube( Vector3 center, Vector3 size )
+		{
+		}
+	}
+
+	public static class RenderSettings
+	{
+		public static Rendering.AmbientMode ambientMode;
+		public static Color ambientSkyColor, ambientEquatorColor, ambientGroundColor;
+		public static float ambientIntensity;
+
+		static RenderSettings()
+		{
+			Reset();
+			Host.OnReset += Reset;
+		}
+
+		static void Reset()
+		{
+			ambientMode = Rendering.AmbientMode.Skybox;
+			ambientSkyColor = ambientEquatorColor = ambientGroundColor = Color.black;
+			ambientIntensity = 1;
+		}
+	}
+
+	public static class QualitySettings
+	{
+		public static float shadowDistance;
+
+		static QualitySettings()
+		{
+			Reset();
+			Host.OnReset += Reset;
+		}
+
+		static void Reset()
+		{
+			shadowDistance = 150;
+		}
+	}
+}

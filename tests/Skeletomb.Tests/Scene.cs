@@ -1,0 +1,22 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
+
+namespace Skeletomb.Tests
+{
+	// Every test starts from an empty scene, as when Unity opens a new one.
+	public abstract class Scene : IDisposable
+	{
+		protected Scene()
+		{
+			Host.Reset();
+		}
+
+		public void Dispose()
+		{
+			Host.Reset();
+		}
+	}
+}
