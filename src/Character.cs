@@ -169,7 +169,7 @@ namespace Skeletomb
 
 			if( State == States.Idle )
 			{
-				if( point.latchTransform )
+				if( point.latchTransform && point.latchTransform.gameObject.activeInHierarchy )
 					transform.position += point.MovementDelta;
 				return;
 			}

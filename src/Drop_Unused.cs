@@ -16,6 +16,7 @@ namespace Skeletomb
 		{
 			if( groundPoint.latchTransform == null )
 				return;
+			groundPoint.Update();
 			transform.position = groundPoint.WorldPosition;
 		}
 	}

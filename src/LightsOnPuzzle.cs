@@ -74,14 +74,14 @@ namespace Skeletomb
 						//      be solved without trying sometimes. 
 						int x = Random.Range (0, CountX);
 						int y = Random.Range (0, CountY);
-						TriggerPuzzlePiece (x,y);
+						TriggerPuzzlePiece (x,y,true);
 					}
 				}
 			}
 			Chaos.PopSeed();
 		}
 
-		void TriggerPuzzlePiece(int x, int y)
+		void TriggerPuzzlePiece(int x, int y, bool scrambling = false)
 		{
 			
 			//Lights Out algorithm.
@@ -96,7 +96,7 @@ namespace Skeletomb
 			if (y < CountY-1)
 				buttonGrid [x,y+1].ToggleSwitch ();
 			
-			if (IsSolved() && OnComplete != null)
+			if (!scrambling && IsSolved() && OnComplete != null)
 			{
 				OnComplete.Invoke ();
 				//Have to do this in a second loop, otherwise all the others are disabled and wont update switch state!

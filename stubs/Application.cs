@@ -38,7 +38,7 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static bool supportsImageEffects => true;
+		public static bool supportsImageEffects => Host.SupportsImageEffects;
 	}
 
 	public static class Debug

@@ -493,12 +493,14 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
 		internal static readonly List<Pending> invokes = new List<Pending>();
 		internal static readonly List<(Object obj, float at)> doomed = new List<(Object, float)>();
+		static readonly List<GameObject> unseen = new List<GameObject>();
 		static bool visible = true;
 
 		public static event Action OnReset;
 		public static RuntimePlatform Platform = RuntimePlatform.LinuxEditor;
 		public static int ScreenWidth = 1080, ScreenHeight = 1920;
 		public static string Version = "1.0";
+		public static bool SupportsImageEffects = true;
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static readonly string[] LayerNames = new string[ 32 ];
 
@@ -515,6 +517,7 @@ namespace UnityEngine
 				if( visible == value )
 					return;
 				visible = value;
+				unseen.Clear();
 				foreach( GameObject g in objects.ToArray() )
 					if( !g.dead && g.activeInHierarchy && !g.IsAsset && g.GetComponent( typeof( Renderer ) ) != null )
 						g.SendMessage( value ? "OnBecameVisible" : "OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver );
@@ -572,6 +575,15 @@ namespace UnityEngine
 			invokes.RemoveAll( p => p.off || p.owner.dead );
 			Routines( 0 );
 			Run( LateUpdate );
+			// as Unity's render: renderers not drawn before become visible
+			if( visible && unseen.Count > 0 )
+			{
+				GameObject[] shown = unseen.ToArray();
+				unseen.Clear();
+				foreach( GameObject g in shown )
+					if( !g.dead && g.activeInHierarchy )
+						g.SendMessage( "OnBecameVisible", null, SendMessageOptions.DontRequireReceiver );
+			}
 			Run( OnGUI );
 			Routines( 2 );
 			List<(Object obj, float at)> due;
@@ -604,6 +616,7 @@ namespace UnityEngine
 			routines.Clear();
 			invokes.Clear();
 			doomed.Clear();
+			unseen.Clear();
 			Time.frameCount = 0;
 			Time.time = Time.deltaTime = Time.unscaledDeltaTime = Time.unscaledTime = Time.realtimeSinceStartup = Time.timeSinceLevelLoad = 0;
 			Time.timeScale = 1;
@@ -613,6 +626,7 @@ namespace UnityEngine
 			ScreenWidth = 1080;
 			ScreenHeight = 1920;
 			Version = "1.0";
+			SupportsImageEffects = true;
 			OpenedUrls.Clear();
 			Array.Clear( LayerNames );
 			builtinLayers.CopyTo( LayerNames, 0 );
@@ -759,6 +773,8 @@ namespace UnityEngine
 		internal static void Wake( Component c )
 		{
 			c.awake = true;
+			if( c is Renderer && !unseen.Contains( c.go ) )
+				unseen.Add( c.go );
 			if( c.msgs != null )
 			{
 				live.Add( c );

@@ -106,9 +106,9 @@ namespace UnityEngine
 
 			public void Authenticate( Action<bool> callback )
 			{
-				authenticated = true;
+				authenticated = !Host.SignInFails;
 				if( callback != null )
-					callback( true );
+					callback( authenticated );
 			}
 		}
 
@@ -117,7 +117,7 @@ namespace UnityEngine
 
 		static Social()
 		{
-			Host.OnReset += () => { user = new LocalUser(); reported.Clear(); };
+			Host.OnReset += () => { user = new LocalUser(); reported.Clear(); Host.SignInFails = false; };
 		}
 
 		public static ILocalUser localUser { get { return user; } }
@@ -136,6 +136,7 @@ namespace UnityEngine
 
 	public static partial class Host
 	{
+		public static bool SignInFails;
 		public static string AdAppId { get { return Advertisement.appId; } }
 		public static List<string> AdsShown { get { return Advertisement.shown; } }
 		public static List<(string Name, IDictionary<string, object> Data)> AnalyticsEvents { get { return Analytics.Analytics.events; } }

@@ -12,6 +12,7 @@ namespace Skeletomb.Tests
 		protected Scene()
 		{
 			Host.Reset();
+			PlayerPrefs.DeleteAll();
 		}
 
 		public void Dispose()
