@@ -47,8 +47,6 @@ namespace UnityEngine
 
 		public static void LogWarning( object message ) { }
 
-		public static void LogError( object message ) => Console.Error.WriteLine( message );
-
 		public static void DrawLine( Vector3 start, Vector3 end, Color color = default( Color ), float duration = 0 ) { }
 	}
 
@@ -58,7 +56,7 @@ namespace UnityEngine
 
 		static string FilePath => Path.Combine( Application.persistentDataPath, "PlayerPrefs.txt" );
 
-		// One line a key: type (i, f or s), key and value, tab-separated and escaped.
+		// One line a key: type (i or s), key and value, tab-separated and escaped.
 		static Dictionary<string, object> Prefs
 		{
 			get
@@ -66,32 +64,30 @@ namespace UnityEngine
 				if( prefs != null )
 					return prefs;
 				prefs = new Dictionary<string, object>();
-				if( File.Exists( FilePath ) )
-					foreach( string line in File.ReadAllLines( FilePath ) )
+				string file = FilePath;
+				if( File.Exists( file ) )
+					foreach( string line in File.ReadAllLines( file ) )
 					{
 						string[] p = line.Split( '\t' );
 						string v = Uri.UnescapeDataString( p[ 2 ] );
-						prefs[ Uri.UnescapeDataString( p[ 1 ] ) ] = p[ 0 ] == "i" ? int.Parse( v, CultureInfo.InvariantCulture ) : p[ 0 ] == "f" ? float.Parse( v, CultureInfo.InvariantCulture ) : (object)v;
+						prefs[ Uri.UnescapeDataString( p[ 1 ] ) ] = p[ 0 ] == "i" ? int.Parse( v, CultureInfo.InvariantCulture ) : (object)v;
 					}
 				return prefs;
 			}
 		}
 
 		public static int GetInt( string key, int defaultValue = 0 ) => Prefs.TryGetValue( key, out object v ) && v is int i ? i : defaultValue;
-		public static float GetFloat( string key, float defaultValue = 0 ) => Prefs.TryGetValue( key, out object v ) && v is float f ? f : defaultValue;
 		public static string GetString( string key, string defaultValue = "" ) => Prefs.TryGetValue( key, out object v ) && v is string s ? s : defaultValue;
 		public static void SetInt( string key, int value ) => Prefs[ key ] = value;
-		public static void SetFloat( string key, float value ) => Prefs[ key ] = value;
 		public static void SetString( string key, string value ) => Prefs[ key ] = value;
 		public static bool HasKey( string key ) => Prefs.ContainsKey( key );
-		public static void DeleteKey( string key ) => Prefs.Remove( key );
 		public static void DeleteAll() => Prefs.Clear();
 
 		public static void Save()
 		{
 			var lines = new List<string>();
 			foreach( var kv in Prefs )
-				lines.Add( ( kv.Value is int ? "i" : kv.Value is float ? "f" : "s" ) + "\t" + Uri.EscapeDataString( kv.Key ) + "\t"
+				lines.Add( ( kv.Value is int ? "i" : "s" ) + "\t" + Uri.EscapeDataString( kv.Key ) + "\t"
 					+ Uri.EscapeDataString( Convert.ToString( kv.Value, CultureInfo.InvariantCulture ) ) );
 			File.WriteAllLines( FilePath, lines );
 		}

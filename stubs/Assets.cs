@@ -124,7 +124,6 @@ namespace UnityEngine
 		public void SetColor( string name, Color value ) { props[ name ] = value; }
 		public Color GetColor( string name ) => Get<Color>( name );
 		public void SetVector( string name, Vector4 value ) { props[ name ] = value; }
-		public Vector4 GetVector( string name ) => Get<Vector4>( name );
 		public void SetTexture( string name, Texture value ) { props[ name ] = value; }
 		public Texture GetTexture( string name ) => Get<Texture>( name );
 
@@ -177,7 +176,6 @@ namespace UnityEngine
 		public static float GetGlobalFloat( string name ) => Get<float>( name );
 		public static Vector4 GetGlobalVector( string name ) => Get<Vector4>( name );
 		public static Color GetGlobalColor( string name ) => Get<Color>( name );
-		public static Texture GetGlobalTexture( string name ) => Get<Texture>( name );
 
 		public static void EnableKeyword( string keyword ) { keywords.Add( keyword ); }
 		public static void DisableKeyword( string keyword ) { keywords.Remove( keyword ); }

@@ -21,7 +21,6 @@ namespace UnityEngine
 		public float orthographicSize = 5;
 		public float fieldOfView = 60;
 		public Color backgroundColor = new Color( 0.19f, 0.3f, 0.47f, 0 );
-		public Rect rect = new Rect( 0, 0, 1, 1 );
 		public RenderTexture targetTexture;
 		float aspectSet;
 
@@ -40,8 +39,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				float w = targetTexture != null ? targetTexture.width : Host.ScreenWidth, h = targetTexture != null ? targetTexture.height : Host.ScreenHeight;
-				return new Rect( rect.x * w, rect.y * h, rect.width * w, rect.height * h );
+				return targetTexture != null ? new Rect( 0, 0, targetTexture.width, targetTexture.height ) : new Rect( 0, 0, Host.ScreenWidth, Host.ScreenHeight );
 			}
 		}
 
@@ -60,7 +58,6 @@ namespace UnityEngine
 			orthographicSize = other.orthographicSize;
 			fieldOfView = other.fieldOfView;
 			backgroundColor = other.backgroundColor;
-			rect = other.rect;
 			targetTexture = other.targetTexture;
 			aspectSet = other.aspectSet;
 			transform.position = other.transform.position;

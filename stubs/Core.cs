@@ -9,8 +9,6 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public enum Space { World, Self }
 
 	[Flags]
@@ -18,8 +16,6 @@ namespace UnityEngine
 
 	public partial class Object
 	{
-		static int lastId;
-		internal int id = ++lastId;
 		internal bool dead;
 		internal string objectName = "";
 
@@ -30,8 +26,6 @@ namespace UnityEngine
 		}
 
 		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID() => id;
 
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
@@ -49,27 +43,17 @@ namespace UnityEngine
 
 		public static bool operator !=( Object a, Object b ) => !( a == b );
 
-		public static void Destroy( Object obj, float t = 0f ) => Host.doomed.Add( ( obj, Time.time + t ) );
+		public static void Destroy( Object obj ) => Host.doomed.Add( obj );
 
 		public static void DestroyImmediate( Object obj ) => Host.Kill( obj );
 
-		public static void DontDestroyOnLoad( Object target ) { }
+		public static Object Instantiate( Object original ) => Host.Clone( original, false, default( Vector3 ), default( Quaternion ) );
 
-		public static Object Instantiate( Object original ) => Host.Clone( original, null, false, default( Vector3 ), default( Quaternion ) );
-
-		public static Object Instantiate( Object original, Transform parent ) => Host.Clone( original, parent, false, default( Vector3 ), default( Quaternion ) );
-
-		public static Object Instantiate( Object original, Vector3 position, Quaternion rotation ) => Host.Clone( original, null, true, position, rotation );
-
-		public static Object Instantiate( Object original, Vector3 position, Quaternion rotation, Transform parent ) => Host.Clone( original, parent, true, position, rotation );
+		public static Object Instantiate( Object original, Vector3 position, Quaternion rotation ) => Host.Clone( original, true, position, rotation );
 
 		public static T Instantiate<T>( T original ) where T : Object => (T)Instantiate( (Object)original );
 
-		public static Object FindObjectOfType( Type type ) => Host.Found( type, true ).Find( o => true );
-
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType( typeof( T ) );
-
-		public static Object[] FindObjectsOfType( Type type ) => Host.Found( type, false ).ToArray();
+		public static T FindObjectOfType<T>() where T : Object => (T)Host.Found( typeof( T ), true ).Find( o => true );
 
 		public static T[] FindObjectsOfType<T>() where T : Object => Host.As<T>( Host.Found( typeof( T ), false ) );
 
@@ -114,6 +98,9 @@ namespace UnityEngine
 			}
 		}
 
+		// Seen by Find, FindObjectOfType and the visibility messages: alive, active and not part of a prefab.
+		internal bool InScene => !dead && activeInHierarchy && !IsAsset;
+
 		public void SetActive( bool value )
 		{
 			if( value == activeSelfField )
@@ -122,8 +109,6 @@ namespace UnityEngine
 			activeSelfField = value;
 			Host.Changed( this, was );
 		}
-
-		public bool CompareTag( string tag ) => this.tag == tag;
 
 		internal void Attach( Component c )
 		{
@@ -177,22 +162,16 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() => (T)(object)GetComponent( typeof( T ) );
-		public Component[] GetComponents( Type type ) => Host.Search( this, type, 0, true, false ).ToArray();
 		public T[] GetComponents<T>() => Host.As<T>( Host.Search( this, typeof( T ), 0, true, false ) );
-		public Component GetComponentInChildren( Type type ) => Host.Search( this, type, 1, false, true ).Find( c => true );
-		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren( typeof( T ) );
-		public Component[] GetComponentsInChildren( Type type, bool includeInactive = false ) => Host.Search( this, type, 1, includeInactive, false ).ToArray();
+		public T GetComponentInChildren<T>() => (T)(object)Host.Search( this, typeof( T ), 1, false, true ).Find( c => true );
 		public T[] GetComponentsInChildren<T>( bool includeInactive = false ) => Host.As<T>( Host.Search( this, typeof( T ), 1, includeInactive, false ) );
-		public Component GetComponentInParent( Type type ) => Host.Search( this, type, 2, false, true ).Find( c => true );
-		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent( typeof( T ) );
+		public T GetComponentInParent<T>() => (T)(object)Host.Search( this, typeof( T ), 2, false, true ).Find( c => true );
 
-		public static GameObject Find( string name ) => Host.objects.Find( g => g.objectName == name && !g.dead && g.activeInHierarchy && !g.IsAsset );
+		public static GameObject Find( string name ) => Host.objects.Find( g => g.objectName == name && g.InScene );
 
-		public static GameObject FindGameObjectWithTag( string tag ) => Host.objects.Find( g => g.tag == tag && !g.dead && g.activeInHierarchy && !g.IsAsset );
+		public static GameObject FindGameObjectWithTag( string tag ) => Host.objects.Find( g => g.tag == tag && g.InScene );
 
-		public static GameObject FindWithTag( string tag ) => FindGameObjectWithTag( tag );
-
-		public void SendMessage( string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver )
+		public void SendMessage( string methodName, object value = null )
 		{
 			if( activeInHierarchy )
 				foreach( Component c in comps.ToArray() )
@@ -200,11 +179,11 @@ namespace UnityEngine
 						Host.Message( c, methodName, value );
 		}
 
-		public void BroadcastMessage( string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver )
+		public void BroadcastMessage( string methodName, object value = null )
 		{
-			SendMessage( methodName, value, options );
+			SendMessage( methodName, value );
 			foreach( Transform k in transform.kids.ToArray() )
-				k.go.BroadcastMessage( methodName, value, options );
+				k.go.BroadcastMessage( methodName, value );
 		}
 	}
 
@@ -219,17 +198,12 @@ namespace UnityEngine
 		public string tag { get => go.tag; set => go.tag = value; }
 
 		public bool CompareTag( string tag ) => go.tag == tag;
-		public Component GetComponent( Type type ) => go.GetComponent( type );
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component[] GetComponents( Type type ) => go.GetComponents( type );
 		public T[] GetComponents<T>() => go.GetComponents<T>();
-		public Component GetComponentInChildren( Type type ) => go.GetComponentInChildren( type );
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-		public Component[] GetComponentsInChildren( Type type, bool includeInactive = false ) => go.GetComponentsInChildren( type, includeInactive );
 		public T[] GetComponentsInChildren<T>( bool includeInactive = false ) => go.GetComponentsInChildren<T>( includeInactive );
-		public Component GetComponentInParent( Type type ) => go.GetComponentInParent( type );
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-		public void SendMessage( string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver ) => go.SendMessage( methodName, value, options );
+		public void SendMessage( string methodName, object value = null ) => go.SendMessage( methodName, value );
 	}
 
 	public partial class Behaviour : Component
@@ -253,8 +227,6 @@ namespace UnityEngine
 
 	public partial class MonoBehaviour : Behaviour
 	{
-		internal List<Coroutine> routines;
-
 		public void Invoke( string methodName, float time ) => InvokeRepeating( methodName, time, 0 );
 
 		public void InvokeRepeating( string methodName, float time, float repeatRate ) => Host.invokes.Add( new Host.Pending { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate } );
@@ -266,32 +238,17 @@ namespace UnityEngine
 					p.off = true;
 		}
 
-		public bool IsInvoking( string methodName = null ) => Host.invokes.Exists( p => !p.off && p.owner == this && ( methodName == null || p.method == methodName ) );
-
 		public Coroutine StartCoroutine( IEnumerator routine )
 		{
 			if( !go.activeInHierarchy )
 				return null;
 			var co = new Coroutine { owner = this, routine = routine };
-			routines = routines ?? new List<Coroutine>();
-			routines.RemoveAll( r => r.done );
-			routines.Add( co );
 			Host.routines.Add( co );
 			Host.Resume( co );
 			return co;
 		}
 
-		public void StopCoroutine( Coroutine routine )
-		{
-			if( routine != null )
-				routine.done = true;
-		}
-
-		public void StopCoroutine( IEnumerator routine ) => routines?.ForEach( r => r.done |= r.routine == routine );
-
-		public void StopAllCoroutines() => routines?.ForEach( r => r.done = true );
-
-		public static void print( object message ) => Debug.Log( message );
+		public void StopAllCoroutines() => Host.routines.ForEach( r => r.done |= r.owner == this );
 	}
 
 	public partial class ScriptableObject : Object
@@ -320,12 +277,9 @@ namespace UnityEngine
 		static Vector3 Div( Vector3 a, Vector3 b ) => new Vector3( a.x / b.x, a.y / b.y, a.z / b.z );
 
 		public Transform parent { get => par; set => SetParent( value ); }
-		public Transform root => par == null ? this : par.root;
 		public int childCount => kids.Count;
 		public Transform GetChild( int index ) => kids[ index ];
 		public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
-		public bool IsChildOf( Transform parent ) => this == parent || ( par != null && par.IsChildOf( parent ) );
-		public void DetachChildren() => Array.ForEach( kids.ToArray(), k => k.SetParent( null ) );
 
 		public Transform Find( string name )
 		{
@@ -385,8 +339,6 @@ namespace UnityEngine
 			return par == null ? vector : par.TransformVector( vector );
 		}
 
-		public Vector3 InverseTransformVector( Vector3 vector ) => Div( Quaternion.Inverse( lr ) * ( par == null ? vector : par.InverseTransformVector( vector ) ), ls );
-
 		public Vector3 TransformDirection( Vector3 direction ) => rotation * direction;
 
 		public Vector3 InverseTransformDirection( Vector3 direction ) => Quaternion.Inverse( rotation ) * direction;
@@ -441,13 +393,6 @@ namespace UnityEngine
 		public WaitForSeconds( float seconds ) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal float seconds;
-
-		public WaitForSecondsRealtime( float time ) { seconds = time; }
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction
 	{
 	}
@@ -492,7 +437,7 @@ namespace UnityEngine
 		internal static readonly List<Component> live = new List<Component>(), starting = new List<Component>();
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
 		internal static readonly List<Pending> invokes = new List<Pending>();
-		internal static readonly List<(Object obj, float at)> doomed = new List<(Object, float)>();
+		internal static readonly List<Object> doomed = new List<Object>();
 		static readonly List<GameObject> unseen = new List<GameObject>();
 		static bool visible = true;
 
@@ -519,8 +464,8 @@ namespace UnityEngine
 				visible = value;
 				unseen.Clear();
 				foreach( GameObject g in objects.ToArray() )
-					if( !g.dead && g.activeInHierarchy && !g.IsAsset && g.GetComponent( typeof( Renderer ) ) != null )
-						g.SendMessage( value ? "OnBecameVisible" : "OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver );
+					if( g.InScene && g.GetComponent( typeof( Renderer ) ) != null )
+						g.SendMessage( value ? "OnBecameVisible" : "OnBecameInvisible" );
 			}
 		}
 
@@ -582,16 +527,15 @@ namespace UnityEngine
 				unseen.Clear();
 				foreach( GameObject g in shown )
 					if( !g.dead && g.activeInHierarchy )
-						g.SendMessage( "OnBecameVisible", null, SendMessageOptions.DontRequireReceiver );
+						g.SendMessage( "OnBecameVisible" );
 			}
 			Run( OnGUI );
 			Routines( 2 );
-			List<(Object obj, float at)> due;
-			while( ( due = doomed.FindAll( d => d.at <= Time.time + Eps ) ).Count > 0 )
+			while( doomed.Count > 0 )
 			{
-				doomed.RemoveAll( d => d.at <= Time.time + Eps );
-				foreach( var d in due )
-					Kill( d.obj );
+				Object[] due = doomed.ToArray();
+				doomed.Clear();
+				Array.ForEach( due, Kill );
 			}
 			routines.RemoveAll( r => r.done );
 			live.RemoveAll( c => c.dead );
@@ -645,7 +589,7 @@ namespace UnityEngine
 			}
 		}
 
-		// kind 0: null, WaitForSeconds(Realtime) and the rest; 1: WaitForFixedUpdate; 2: WaitForEndOfFrame.
+		// kind 0: null, WaitForSeconds and the rest; 1: WaitForFixedUpdate; 2: WaitForEndOfFrame.
 		static void Routines( int kind )
 		{
 			int n = routines.Count;
@@ -657,7 +601,7 @@ namespace UnityEngine
 					continue;
 				if( kind == 1 ? w is WaitForFixedUpdate : kind == 2 ? w is WaitForEndOfFrame
 					: !( w is WaitForFixedUpdate || w is WaitForEndOfFrame ) && co.frame != Time.frameCount
-						&& ( w is WaitForSeconds ? Time.time + Eps >= co.until : !( w is WaitForSecondsRealtime ) || Time.realtimeSinceStartup + Eps >= co.until ) )
+						&& ( !( w is WaitForSeconds ) || Time.time + Eps >= co.until ) )
 					Resume( co );
 			}
 		}
@@ -696,8 +640,6 @@ namespace UnityEngine
 				}
 				else if( y is WaitForSeconds s )
 					co.until = Time.time + s.seconds;
-				else if( y is WaitForSecondsRealtime r )
-					co.until = Time.realtimeSinceStartup + r.seconds;
 				co.wait = y;
 				return;
 			}
@@ -808,17 +750,19 @@ namespace UnityEngine
 				Sync( k.go );
 		}
 
+		static void Off( Component c )
+		{
+			if( c.on )
+			{
+				c.on = false;
+				Send( c, OnDisable );
+			}
+			( c as MonoBehaviour )?.StopAllCoroutines();
+		}
+
 		static void Off( GameObject g )
 		{
-			foreach( Component c in g.comps.ToArray() )
-			{
-				if( c.on )
-				{
-					c.on = false;
-					Send( c, OnDisable );
-				}
-				( c as MonoBehaviour )?.StopAllCoroutines();
-			}
+			Array.ForEach( g.comps.ToArray(), Off );
 			foreach( Transform k in g.transform.kids.ToArray() )
 				Off( k.go );
 		}
@@ -849,12 +793,7 @@ namespace UnityEngine
 			}
 			else if( o is Component c )
 			{
-				if( c.on )
-				{
-					c.on = false;
-					Send( c, OnDisable );
-				}
-				( c as MonoBehaviour )?.StopAllCoroutines();
+				Off( c );
 				if( c.awake )
 					Send( c, OnDestroy );
 				c.go.comps.Remove( c );
@@ -867,7 +806,7 @@ namespace UnityEngine
 			var r = new List<Object>();
 			foreach( GameObject g in objects )
 			{
-				if( g.dead || !g.activeInHierarchy || g.IsAsset )
+				if( !g.InScene )
 					continue;
 				if( type.IsInstanceOfType( g ) )
 					r.Add( g );
@@ -913,7 +852,7 @@ namespace UnityEngine
 			return a;
 		}
 
-		internal static Object Clone( Object original, Transform parent, bool place, Vector3 position, Quaternion rotation )
+		internal static Object Clone( Object original, bool place, Vector3 position, Quaternion rotation )
 		{
 			GameObject src = original as GameObject ?? ( original as Component )?.go;
 			if( src == null )
@@ -933,14 +872,12 @@ namespace UnityEngine
 				}
 			Transform t = copy.transform;
 			copy.name = src.name + "(Clone)";
-			if( parent != null )
-				( t.par = parent ).kids.Add( t );
 			if( place )
 			{
 				t.position = position;
 				t.rotation = rotation;
 			}
-			else if( parent == null && src.transform.par != null )
+			else if( src.transform.par != null )
 			{
 				t.position = src.transform.position;
 				t.rotation = src.transform.rotation;

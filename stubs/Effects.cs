@@ -84,7 +84,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1, pitch = 1;
-		public bool loop;
 
 		[NonSerialized]
 		public List<AudioClip> OneShots = new List<AudioClip>();

@@ -1,7 +1,5 @@
 // Stand-in for InControl (PlayerActionSet, PlayerAction): written from how src/ calls them.
-// Plain: no input is read; an action set keeps the actions it created in Actions.
-using System.Collections.Generic;
-
+// Plain: no input is read; an action set only creates named actions.
 namespace InControl
 {
 	public class PlayerAction
@@ -16,13 +14,9 @@ namespace InControl
 
 	public abstract class PlayerActionSet
 	{
-		public List<PlayerAction> Actions { get; } = new List<PlayerAction>();
-
 		public PlayerAction CreatePlayerAction( string name )
 		{
-			PlayerAction action = new PlayerAction( name );
-			Actions.Add( action );
-			return action;
+			return new PlayerAction( name );
 		}
 	}
 }

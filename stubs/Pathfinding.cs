@@ -22,13 +22,11 @@ namespace Pathfinding
 	{
 		[NonSerialized] public OnPathDelegate pathCallback;
 
-		public Path StartPath( Vector3 start, Vector3 end, OnPathDelegate callback = null )
+		public Path StartPath( Vector3 start, Vector3 end )
 		{
 			Path path = new Path();
 			path.vectorPath.Add( start );
 			path.vectorPath.Add( end );
-			if( callback != null )
-				callback( path );
 			if( pathCallback != null )
 				pathCallback( path );
 			return path;

@@ -32,7 +32,7 @@ namespace UnityEngine
 			bool found = false;
 			foreach( Collider c in Object.FindObjectsOfType<Collider>() )
 			{
-				if( !c.enabled || !c.gameObject.activeInHierarchy || ( layerMask & ( 1 << c.gameObject.layer ) ) == 0 )
+				if( !c.enabled || ( layerMask & ( 1 << c.gameObject.layer ) ) == 0 )
 					continue;
 				float dist;
 				Vector3 point, normal;
@@ -53,7 +53,6 @@ namespace UnityEngine
 		public float distance;
 		public Collider collider;
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public abstract partial class Collider : Component
@@ -181,20 +180,8 @@ namespace UnityEngine
 
 	public partial class Rigidbody : Component
 	{
-		Vector3 v, av;
-		bool asleep;
-
-		public Vector3 velocity
-		{
-			get { return v; }
-			set { v = value; asleep &= value == Vector3.zero; }
-		}
-
-		public Vector3 angularVelocity
-		{
-			get { return av; }
-			set { av = value; asleep &= value == Vector3.zero; }
-		}
+		public Vector3 velocity { get; set; }
+		public Vector3 angularVelocity { get; set; }
 
 		public Vector3 position
 		{
@@ -212,20 +199,10 @@ namespace UnityEngine
 			transform.rotation = rotation;
 		}
 
-		public void Sleep()
-		{
-			asleep = true;
-			v = av = Vector3.zero;
-		}
-
-		public void WakeUp()
-		{
-			asleep = false;
-		}
-
+		// Sleeping when at rest.
 		public bool IsSleeping()
 		{
-			return asleep || v.sqrMagnitude < 1e-6f && av.sqrMagnitude < 1e-6f;
+			return velocity.sqrMagnitude < 1e-6f && angularVelocity.sqrMagnitude < 1e-6f;
 		}
 	}
 
@@ -238,17 +215,13 @@ namespace UnityEngine
 	public class Collision
 	{
 		public Collider collider;
-		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts;
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 
 		// What self receives from touching other: one contact on other's bounds, its normal pointing toward self.
-		internal Collision( Collider self, Collider other, Vector3 relativeVelocity )
+		internal Collision( Collider self, Collider other )
 		{
 			collider = other;
-			this.relativeVelocity = relativeVelocity;
 			Bounds a = self.bounds, b = other.bounds;
 			Vector3 delta = a.center - b.center, overlap = ( a.size + b.size ) * 0.5f;
 			float[] o = { overlap.x - Math.Abs( delta.x ), overlap.y - Math.Abs( delta.y ), overlap.z - Math.Abs( delta.z ) }, d = { delta.x, delta.y, delta.z }, n = new float[ 3 ];
@@ -276,32 +249,32 @@ namespace UnityEngine
 			Trigger( "OnTriggerExit", a, b );
 		}
 
-		public static void CollisionEnter( Collider a, Collider b, Vector3 relativeVelocity = default( Vector3 ) )
+		public static void CollisionEnter( Collider a, Collider b )
 		{
-			Collide( "OnCollisionEnter", a, b, relativeVelocity );
+			Collide( "OnCollisionEnter", a, b );
 		}
 
-		public static void CollisionStay( Collider a, Collider b, Vector3 relativeVelocity = default( Vector3 ) )
+		public static void CollisionStay( Collider a, Collider b )
 		{
-			Collide( "OnCollisionStay", a, b, relativeVelocity );
+			Collide( "OnCollisionStay", a, b );
 		}
 
-		public static void CollisionExit( Collider a, Collider b, Vector3 relativeVelocity = default( Vector3 ) )
+		public static void CollisionExit( Collider a, Collider b )
 		{
-			Collide( "OnCollisionExit", a, b, relativeVelocity );
+			Collide( "OnCollisionExit", a, b );
 		}
 
 		static void Trigger( string message, Collider a, Collider b )
 		{
-			a.gameObject.SendMessage( message, b, SendMessageOptions.DontRequireReceiver );
-			b.gameObject.SendMessage( message, a, SendMessageOptions.DontRequireReceiver );
+			a.gameObject.SendMessage( message, b );
+			b.gameObject.SendMessage( message, a );
 		}
 
-		static void Collide( string message, Collider a, Collider b, Vector3 relativeVelocity )
+		static void Collide( string message, Collider a, Collider b )
 		{
-			Collision toA = new Collision( a, b, relativeVelocity ), toB = new Collision( b, a, -relativeVelocity );
-			a.gameObject.SendMessage( message, toA, SendMessageOptions.DontRequireReceiver );
-			b.gameObject.SendMessage( message, toB, SendMessageOptions.DontRequireReceiver );
+			Collision toA = new Collision( a, b ), toB = new Collision( b, a );
+			a.gameObject.SendMessage( message, toA );
+			b.gameObject.SendMessage( message, toB );
 		}
 	}
 }

@@ -81,18 +81,15 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface ILocalUser
 	{
-		bool authenticated { get; }
 		void Authenticate( Action<bool> callback );
 	}
 }
 
+// Only imported by src/: a type makes the namespace exist.
 namespace UnityEngine.SocialPlatforms.GameCenter
 {
-	public class GameCenterPlatform
+	internal class GameCenterNamespace
 	{
-		public static void ShowDefaultAchievementCompletionBanner( bool value )
-		{
-		}
 	}
 }
 
@@ -102,22 +99,19 @@ namespace UnityEngine
 	{
 		class LocalUser : ILocalUser
 		{
-			public bool authenticated { get; set; }
-
 			public void Authenticate( Action<bool> callback )
 			{
-				authenticated = !Host.SignInFails;
 				if( callback != null )
-					callback( authenticated );
+					callback( !Host.SignInFails );
 			}
 		}
 
-		static LocalUser user = new LocalUser();
+		static readonly LocalUser user = new LocalUser();
 		internal static readonly List<string> reported = new List<string>();
 
 		static Social()
 		{
-			Host.OnReset += () => { user = new LocalUser(); reported.Clear(); Host.SignInFails = false; };
+			Host.OnReset += () => { reported.Clear(); Host.SignInFails = false; };
 		}
 
 		public static ILocalUser localUser { get { return user; } }
@@ -127,10 +121,6 @@ namespace UnityEngine
 			reported.Add( achievementID );
 			if( callback != null )
 				callback( true );
-		}
-
-		public static void ShowAchievementsUI()
-		{
 		}
 	}
 

@@ -1,8 +1,6 @@
 // Stand-in for Unity's UI (UnityEngine.UI Graphic, Image, Text, Button; UnityEngine's CanvasRenderer and UIVertex): written from how src/ calls them.
 // Plain: nothing is drawn; CanvasRenderer keeps what it was given, readable through Material, Texture and Vertices.
-using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -59,13 +57,7 @@ namespace UnityEngine.UI
 
 	public partial class Button : MonoBehaviour
 	{
-		[Serializable]
-		public class ButtonClickedEvent : UnityEvent
-		{
-		}
-
 		public Graphic targetGraphic;
-		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
 		public Image image
 		{
@@ -75,7 +67,6 @@ namespace UnityEngine.UI
 					targetGraphic = GetComponent<Image>();
 				return targetGraphic as Image;
 			}
-			set { targetGraphic = value; }
 		}
 	}
 }
