@@ -79,8 +79,8 @@ namespace Skeletomb
 				return data;
 
 			RaycastHit hit;
-			bool wall = Probe( transform.position + Vector3.up * StepHeight, direction, Grid.CellSize, layers.SolidMask.value, out hit );
-			bool ground = wall == false && Probe( data.Position + Vector3.up * ScanHeight, Vector3.down, ScanHeight + DropHeight, layers.LevelMask.value, out hit );
+			bool wall = Probe( transform.position + Vector3.up * StepHeight, direction, Grid.CellSize, layers.SolidMask, out hit );
+			bool ground = wall == false && Probe( data.Position + Vector3.up * ScanHeight, Vector3.down, ScanHeight + DropHeight, layers.LevelMask, out hit );
 			Character other = wall || ground ? hit.collider.GetComponentInParent<Character>() : null;
 			Interaction interaction = wall || ground ? hit.collider.GetComponentInParent<Interaction>() : null;
 			if( other != null )
@@ -95,10 +95,7 @@ namespace Skeletomb
 				data.Action = GetComponent<Player>() != null ? Grid.Actions.Interact : Grid.Actions.Blocked;
 			}
 			else if( wall == true )
-			{
 				data.Action = Grid.Actions.Blocked;
-				data.Wall = hit.collider;
-			}
 			else if( FlyingCharacter == true )
 				data.Action = Grid.Actions.Move;
 			else if( ground == true && hit.point.y - transform.position.y <= StepHeight )
@@ -213,7 +210,7 @@ namespace Skeletomb
 
 		private void Animate( float progress )
 		{
-			if( swappable != null && swappable.Limbs != null )
+			if( swappable != null )
 			{
 				swappable.JumpProgress = State == States.Jumping ? progress : 0.0f;
 				swappable.AttackProgress = State == States.Attacking ? progress : 0.0f;
@@ -224,7 +221,7 @@ namespace Skeletomb
 
 		// Follows the ray through its own colliders and others' triggers (stepping just inside each: casts ignore a collider
 		// around their origin) to another character, a Generic interaction or a solid collider on the wanted layers.
-		private bool Probe( Vector3 origin, Vector3 direction, float distance, int wanted, out RaycastHit hit )
+		private bool Probe( Vector3 origin, Vector3 direction, float distance, LayerMask wanted, out RaycastHit hit )
 		{
 			for( int i = 0; i < 8 && Physics.Raycast( new Ray( origin, direction ), out hit, distance, -1 ) == true; i++ )
 			{
@@ -232,7 +229,7 @@ namespace Skeletomb
 				Interaction interaction = hit.collider.GetComponentInParent<Interaction>();
 				if( character != this && ( character != null || ( interaction != null && interaction.Type == Interaction.Types.Generic ) ) )
 					return true;
-				if( character == null && hit.collider.isTrigger == false && ( wanted & ( 1 << hit.collider.gameObject.layer ) ) != 0 )
+				if( character == null && hit.collider.isTrigger == false && wanted.ContainsLayer( hit.collider.gameObject.layer ) )
 					return true;
 				origin = hit.point + direction * 0.001f;
 				distance -= hit.distance + 0.001f;

@@ -20,13 +20,14 @@ namespace Skeletomb
 
 		private void OnTriggerEnter( Collider other )
 		{
-			if( DoorType != DoorTypes.Exit || other.GetComponentInParent<Player>() == null )
+			Player player = other.GetComponentInParent<Player>();
+			if( DoorType != DoorTypes.Exit || player == null )
 				return;
 			WorldBuilder builder = Singleton<WorldBuilder>.Instance;
 			builder.LoadNextStage();
 			Door entrance = builder.CurrentStage.GetEntranceDoor();
 			if( entrance != null )
-				Singleton<Player>.Instance.transform.position = entrance.transform.position;
+				player.transform.position = entrance.transform.position;
 			CameraEffects effects = FindObjectOfType<CameraEffects>();
 			if( SpecialTransition && effects != null )
 				Reveal( builder, effects );

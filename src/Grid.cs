@@ -14,7 +14,6 @@ namespace Skeletomb
 			public Vector3 Position;
 			public Transform Ground;
 			public BlockProperties Block;
-			public Collider Wall;
 			public Character Character;
 			public Interaction Interaction;
 		}

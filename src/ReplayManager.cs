@@ -30,7 +30,11 @@ namespace Skeletomb
 
 		bool IsRecording
 		{
-			get { return Singleton<ThisGame>.Instance == null || !Singleton<ThisGame>.Instance.PreventRecording; }
+			get
+			{
+				ThisGame game = Singleton<ThisGame>.Instance;
+				return game == null || !game.PreventRecording;
+			}
 		}
 
 		List<Record> CurrentFrame()

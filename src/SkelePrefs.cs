@@ -20,7 +20,7 @@ namespace Skeletomb
 
 		public static int GetInt( string key, int defaultValue = 0 )
 		{
-			return PlayerPrefs.HasKey( key ) ? PlayerPrefs.GetInt( key ) : defaultValue;
+			return PlayerPrefs.GetInt( key, defaultValue );
 		}
 
 		public static void SetInt( string key, int value )
@@ -31,7 +31,7 @@ namespace Skeletomb
 		public static long GetLong( string key, long defaultValue = 0 )
 		{
 			long value;
-			return PlayerPrefs.HasKey( key ) && long.TryParse( PlayerPrefs.GetString( key ), out value ) ? value : defaultValue;
+			return long.TryParse( PlayerPrefs.GetString( key ), out value ) ? value : defaultValue;
 		}
 
 		public static void SetLong( string key, long value )
