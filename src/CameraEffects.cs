@@ -29,6 +29,7 @@ namespace Skeletomb {
 				effectAmount = value;
 				CameraShaker.ShakeAmount = value * ShakeAmount;
 				this.enabled = value > 0.01f;
+				if (!enabled) Update();
 			}
 		}
 

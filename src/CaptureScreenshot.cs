@@ -167,7 +167,7 @@ namespace Skeletomb
                         return;
                     }
 
-                    int readFrame = writeFrame - maxRenderTextures - 1;
+                    int readFrame = writeFrame - maxRenderTextures;
                     int idx = writeFrame % maxRenderTextures;
                     RenderTexture rt = renderTextures[idx];
 
@@ -191,7 +191,7 @@ namespace Skeletomb
                         onWriteFrame(tempCamera, Mathf.Min(writeFrame, totalFrames - 1));
                     }
 
-                    if (t.IsComplete || readFrame >= totalFrames)
+                    if (t.IsComplete || readFrame >= totalFrames - 1)
                     {
                         //no more frames
                         if (onComplete != null) onComplete(!t.IsComplete);

@@ -15,10 +15,7 @@ namespace Skeletomb
 
         static float SurfaceArea(Vector3 a, Vector3 b, Vector3 c)
         {
-            var an = (b - a).magnitude;
-            var bn = (c - b).magnitude;
-
-            return (an * bn) / 2.0f;
+            return Vector3.Cross(b - a, c - b).magnitude / 2.0f;
         }
 
         void SetParticles(ParticleSystem particleSystem, Renderer renderer, Mesh mesh, int count)

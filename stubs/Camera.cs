@@ -72,16 +72,41 @@ namespace UnityEngine
 			return new Vector3( 0.5f + p.x / ( 2 * halfHeight * aspect ), 0.5f + p.y / ( 2 * halfHeight ), p.z );
 		}
 
+		[NonSerialized]
+		RenderTexture source;
+
+		// Fills its target with the background; enabled components with OnRenderImage( source, destination ) get the
+		// picture in turn, the last one writing to the target (null: the screen).
 		public void Render()
 		{
-			if( targetTexture != null )
-				Array.Fill( targetTexture.pixels, backgroundColor );
+			var effects = new System.Collections.Generic.List<Component>();
+			foreach( Component c in gameObject.comps )
+				if( c.on && Host.SupportsImageEffects && Host.Find( c.GetType(), "OnRenderImage", 2 ) != null )
+					effects.Add( c );
+			if( effects.Count == 0 )
+			{
+				if( targetTexture != null )
+					Array.Fill( targetTexture.pixels, backgroundColor );
+				return;
+			}
+			if( source == null || source.width != pixelWidth || source.height != pixelHeight )
+				source = new RenderTexture( pixelWidth, pixelHeight, 24 );
+			Array.Fill( source.pixels, backgroundColor );
+			RenderTexture from = source;
+			for( int i = 0; i < effects.Count; i++ )
+			{
+				RenderTexture to = i == effects.Count - 1 ? targetTexture : new RenderTexture( pixelWidth, pixelHeight, 24 );
+				Host.Call( effects[ i ], Host.Find( effects[ i ].GetType(), "OnRenderImage", 2 ), new object[] { from, to } );
+				from = to;
+			}
 		}
 
-		// An enabled camera renders into its target each frame, after the updates.
-		void LateUpdate()
+		// The host's frame step: every enabled camera renders after all the updates.
+		internal static void RenderAll()
 		{
-			Render();
+			foreach( Camera c in FindObjectsOfType<Camera>() )
+				if( c.isActiveAndEnabled )
+					c.Render();
 		}
 	}
 

@@ -520,6 +520,7 @@ namespace UnityEngine
 			invokes.RemoveAll( p => p.off || p.owner.dead );
 			Routines( 0 );
 			Run( LateUpdate );
+			Camera.RenderAll();
 			// as Unity's render: renderers not drawn before become visible
 			if( visible && unseen.Count > 0 )
 			{

@@ -51,6 +51,7 @@ namespace Skeletomb.Tests
 			Add<ThisGame>();
 			Camera cam = new GameObject( "Camera", typeof( CameraShaker ), typeof( CameraEffects ), typeof( OrthographicSquare ) ).GetComponent<Camera>();
 			cam.backgroundColor = Color.red;
+			cam.GetComponent<CameraEffects>().enabled = false;
 			return cam;
 		}
 
@@ -114,7 +115,22 @@ namespace Skeletomb.Tests
 			Assert.Equal( 0.4f, effects.CameraShaker.ShakeAmount );
 			Assert.Equal( new Color( 1, 1, 1, 0.8f ), GUI.color );
 			effects.EffectAmount = 0;
-			Assert.False( effects.enabled );
+			Assert.Equal( ( false, 0f ), ( effects.enabled, fader.FadeAmount ) );
+		}
+
+		[Fact]
+		public void CameraEffects_FrameStepRendersThroughTheEffect()
+		{
+			Add<Player>( "Player" );
+			CurveManager curves = Add<CurveManager>();
+			curves.BasicCurve = curves.ShowCurve = curves.HideCurve = AnimationCurve.Linear( 0, 0, 1, 1 );
+			Camera cam = GameCamera();
+			cam.tag = "MainCamera";
+			cam.GetComponent<CameraEffects>().EffectAmount = 0.5f;
+			Texture2D shot = null;
+			CaptureScreenshot.Capture( t => shot = t, cam, 5, new ScreenshotResolution( 2, 2 ) );
+			Host.Step( 0.1f, 3 );
+			Assert.Equal( Color.red, shot.GetPixel( 1, 1 ) );
 		}
 
 		[Fact]
@@ -187,13 +203,13 @@ namespace Skeletomb.Tests
 			Camera cam = GameCamera();
 			List<int> read = new List<int>();
 			bool? done = null;
-			CaptureScreenshot.CaptureSequence( ( c, f ) => c.backgroundColor = Color.blue, ( t, f ) => read.Add( f + (int)t.GetPixel( 1, 1 ).b * 10 ), ok => done = ok, cam, new ScreenshotResolution( 4, 4 ), 3 );
+			CaptureScreenshot.CaptureSequence( ( c, f ) => c.backgroundColor = new Color( 0, 0, f / 10f ), ( t, f ) => read.Add( f * 10 + Mathf.RoundToInt( t.GetPixel( 1, 1 ).b * 10 ) ), ok => done = ok, cam, new ScreenshotResolution( 4, 4 ), 4 );
 			Host.Step( 0.1f, 20 );
 			Assert.True( done );
 			Assert.Single( Object.FindObjectsOfType<Camera>() );
 			CaptureScreenshot.Capture( t => read.Add( t == null ? -1 : 0 ), cam, 5, new ScreenshotResolution( 8, 0 ) );
 			CaptureScreenshot.CaptureSequence( null, null, ok => read.Add( ok ? 1 : -2 ), cam, ScreenshotResolution.Blank, 3 );
-			Assert.Equal( new[] { 10, 11, 12, 13, -1, -2 }, read );
+			Assert.Equal( new[] { 0, 11, 22, 33, -1, -2 }, read );
 		}
 
 		[Fact]
@@ -308,7 +324,7 @@ namespace Skeletomb.Tests
 			ReplayManager replay = Add<ReplayManager>();
 			MeshToDust dust = Add<MeshToDust>( "Dust" );
 			MeshRenderer body = Add<MeshRenderer>( "Body" );
-			body.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, new Vector3( 1, 1, 0 ), Vector3.up }, uv = new Vector2[] { Vector3.zero, Vector3.right, Vector3.one / 2, Vector3.up }, triangles = new[] { 0, 1, 2, 2, 3, 0 } };
+			body.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, new Vector3( 1, 1, 0 ), Vector3.up }, uv = new Vector2[] { Vector3.zero, Vector3.right, Vector3.one / 2, Vector3.up }, triangles = new[] { 0, 1, 2, 2, 0, 3 } };
 			Texture2D tex = new Texture2D( 2, 2 );
 			tex.SetPixels( new[] { Color.red, Color.red, Color.red, Color.blue } );
 			body.sharedMaterial = new Material( (Shader)null ) { mainTexture = tex };

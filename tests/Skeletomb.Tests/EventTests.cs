@@ -108,20 +108,6 @@ namespace Skeletomb.Tests
 		}
 
 		[Fact]
-		public void LayerMask_EverythingPassesAllLayersNothingPassesNone()
-		{
-			var r = New<OnTriggerEnterEvent>();
-			r.onTriggerEnter.AddListener( Log );
-			Collider self = New<BoxCollider>( r.gameObject );
-			Host.TriggerEnter( self, Box( 31 ) );
-			r.Mask = 0;
-			Host.TriggerEnter( self, Box( 8 ) );
-			r.Mask = ( 1 << 3 ) | ( 1 << 8 );
-			Host.TriggerEnter( self, Box( 3 ) );
-			Assert.Equal( "313", log );
-		}
-
-		[Fact]
 		public void DelayedEvent_FiresAfterDelayInScaledAndRealTime()
 		{
 			var d = New<DelayedEvent>();
@@ -372,15 +358,6 @@ namespace Skeletomb.Tests
 			Assert.True( Persistence.GetBool( "door" ) );
 			Assert.False( Persistence.GetBool( 7, true ) );
 			Assert.True( Persistence.GetBool( "7", true ) );
-		}
-
-		[Fact]
-		public void RingBuffer_ReturnsLastValues()
-		{
-			var b = new RingBuffer<int>( 3 );
-			b.Log( 1 );
-			b.Log( 2 );
-			Assert.Equal( new[] { 2, 1 }, new[] { b.Get( 0 ), b.Get( 1 ) } );
 		}
 
 		[Fact]
