@@ -19,6 +19,7 @@ static class Program
 		WorldTheme theme = ScriptableObject.CreateInstance<WorldTheme>();
 		theme.name = "Crypt";
 		theme.RoomCount = 3;
+		theme.ScorePerStage = 100;
 		theme.Entrances = Collection( WithDoor( Segment( "Entrance", 3, 2, 0, floor ), Door.DoorTypes.Entrance, 0 ) );
 		theme.Exits = Collection( WithDoor( Segment( "Exit", 3, 2, 0, floor ), Door.DoorTypes.Exit, 1 ) );
 		theme.Joints = Collection( Segment( "Corridor", 1, 1, 3, floor ) );

@@ -24,7 +24,10 @@ namespace Skeletomb
 			if( DoorType != DoorTypes.Exit || player == null )
 				return;
 			WorldBuilder builder = Singleton<WorldBuilder>.Instance;
+			int score = builder.CurrentTheme.ScorePerStage;
 			builder.LoadNextStage();
+			Singleton<Statistics>.Instance.GameStagesCleared.Increment();
+			Singleton<PlayerProgress>.Instance.Score += score;
 			Door entrance = builder.CurrentStage.GetEntranceDoor();
 			if( entrance != null )
 				player.transform.position = entrance.transform.position;

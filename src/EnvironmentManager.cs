@@ -30,7 +30,7 @@ namespace Skeletomb
 
 			//If there's a background, destroy it.
 			if (CurrentEnvironment != null)
-				Destroy(CurrentEnvironment.gameObject);
+				DestroyImmediate(CurrentEnvironment.gameObject);
 
 			//Don't set an environment
 			if (prefab == null)

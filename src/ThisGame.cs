@@ -30,6 +30,7 @@ namespace Skeletomb
 		{
 			GameStarted = false;
 			IsPaused = false;
+			Singleton<WorldBuilder>.Instance.ShuffleThemes();
 			Singleton<WorldBuilder>.Instance.LoadStage( stage, true );
 			if( Singleton<PlayerProgress>.Instance != null )
 				Singleton<PlayerProgress>.Instance.Score = 0;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's rendering side (Camera, Light, Graphics, GUI, Gizmos, RenderSettings, QualitySettings,
-// UnityEngine.Rendering enums): written from how src/ calls them. Projection is real; drawing is plain (nothing is drawn).
+// StaticBatchingUtility, UnityEngine.Rendering enums): written from how src/ calls them. Projection is real; drawing is plain (nothing is drawn).
 using System;
 
 namespace UnityEngine.Rendering
@@ -139,6 +139,15 @@ namespace UnityEngine
 
 		public static void DrawMesh( Mesh mesh, Matrix4x4 matrix, Material material, int layer )
 		{
+		}
+	}
+
+	// The renderer's part: static batching only records the objects it was given.
+	public static class StaticBatchingUtility
+	{
+		public static void Combine( GameObject[] gos, GameObject staticBatchRoot )
+		{
+			Host.StaticBatched.AddRange( gos );
 		}
 	}
 

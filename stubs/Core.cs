@@ -447,6 +447,7 @@ namespace UnityEngine
 		public static string Version = "1.0";
 		public static bool SupportsImageEffects = true;
 		public static readonly List<string> OpenedUrls = new List<string>();
+		public static readonly List<GameObject> StaticBatched = new List<GameObject>();
 		public static readonly string[] LayerNames = new string[ 32 ];
 
 		static Host()
@@ -573,6 +574,7 @@ namespace UnityEngine
 			Version = "1.0";
 			SupportsImageEffects = true;
 			OpenedUrls.Clear();
+			StaticBatched.Clear();
 			Array.Clear( LayerNames );
 			builtinLayers.CopyTo( LayerNames, 0 );
 			Random.seed = 0;

@@ -459,6 +459,7 @@ namespace Skeletomb.Tests
 			WorldTheme a = Theme( 1, "A" ), b = Theme( 1, "B" );
 			a.Environments = Set( Env( "EnvA" ).gameObject );
 			b.Environments = Set( Env( "EnvB" ).gameObject );
+			b.Environments.PrefabEntries[ 0 ].Prefab.GetComponent<Environment>().Color = Color.green;
 			WorldBuilder w = World( GameModes.Adventure, a, b );
 			Player player = new GameObject( "Player" ).AddComponent<Player>();
 			EnvironmentManager m = new GameObject( "Envs" ).AddComponent<EnvironmentManager>();
@@ -470,6 +471,67 @@ namespace Skeletomb.Tests
 			Host.Step();
 			Assert.True( first == null );
 			Assert.Equal( ("EnvB(Clone)", m.transform, 5f), (m.CurrentEnvironment.name, m.CurrentEnvironment.transform.parent, m.CurrentEnvironment.transform.position.z) );
+			Assert.Equal( Color.green, Shader.GetGlobalColor( "_SkelefogColor" ) );
+		}
+
+		[Fact]
+		public void ThisGame_NewGameShufflesTheThemesOfItsMode()
+		{
+			WorldTheme[] themes = { Theme( 1, "A" ), Theme( 1, "B" ), Theme( 1, "C" ) };
+			foreach( WorldTheme t in themes )
+				t.Environments = Set( Env( "Day" ).gameObject, Env( "Night" ).gameObject );
+			WorldBuilder w = World( GameModes.Adventure, themes );
+			Game( w );
+			new GameObject( "Envs" ).AddComponent<EnvironmentManager>();
+			ThisGame.Instance.NewGame( 0 );
+			GameSettings.Instance.NextGameMode( true );
+			ThisGame.Instance.NewGame( 0 );
+			WorldTheme first = w.CurrentTheme;
+			w.Seed = 4;
+			ThisGame.Instance.NewGame( 0 );
+			Assert.NotSame( first, w.CurrentTheme );
+		}
+
+		// an exit segment: its door's trigger takes the player on to the next stage
+		static GameObject ExitRoom()
+		{
+			SegmentProperties room = Room( "Exit" );
+			GameObject door = Host.NewPrefab( "Door", room.transform );
+			door.AddComponent<Door>().DoorType = Door.DoorTypes.Exit;
+			door.AddComponent<BoxCollider>().isTrigger = true;
+			return room.gameObject;
+		}
+
+		[Fact]
+		public void Door_ExitCountsAndScoresTheClearedStage()
+		{
+			WorldTheme a = Theme( 1, "A" ), b = Theme( 1, "B" );
+			a.ScorePerStage = 10;
+			b.ScorePerStage = 20;
+			a.Exits = b.Exits = Set( ExitRoom() );
+			WorldBuilder w = World( GameModes.Adventure, a, b );
+			Collider body = Game( w ).gameObject.AddComponent<BoxCollider>();
+			ThisGame.Instance.NewGame( 0 );
+			for( int i = 0; i < 2; i++ )
+			{
+				Host.TriggerEnter( w.CurrentStage.GetExitDoor().GetComponent<Collider>(), body );
+				Host.Step();
+			}
+			Assert.Equal( (2, 2L, 30), (w.CurrentStage.StageID, Statistics.Instance.GameStagesCleared.Value, PlayerProgress.Instance.Score) );
+		}
+
+		[Fact]
+		public void Batcher_HandsTheSegmentsStaticMeshesToBatching()
+		{
+			WorldTheme t = Theme( 1, "R" );
+			Transform room = t.Rooms.PrefabEntries[ 0 ].Prefab.transform;
+			GameObject wall = Host.NewPrefab( "Wall", room ), bob = Host.NewPrefab( "Bob", room );
+			foreach( GameObject g in new[] { wall, bob } )
+				g.AddComponent<MeshRenderer>().gameObject.AddComponent<MeshFilter>();
+			bob.AddComponent<OscillatingMovement>();
+			World( GameModes.Tutorial, t ).LoadStage( 0 );
+			Host.Step();
+			Assert.Equal( "Wall", Assert.Single( Host.StaticBatched ).name );
 		}
 
 		[Fact]
