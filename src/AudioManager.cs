@@ -10,6 +10,25 @@ namespace Skeletomb
 
 		private float fadeSeconds;
 
+		private void OnEnable()
+		{
+			if( Singleton<WorldBuilder>.Instance != null )
+				Singleton<WorldBuilder>.Instance.OnLevelLoaded.AddListener( OnLevelLoaded );
+		}
+
+		// The loaded stage's theme's music plays, going on where the next stage has the same.
+		private void OnLevelLoaded()
+		{
+			AudioAsset music = Singleton<WorldBuilder>.Instance.CurrentTheme.GetBackgroundMusic();
+			AudioClip clip = music != null ? music.Clip : null;
+			if( clip == MusicSource.clip && MusicSource.isPlaying )
+				return;
+			MusicSource.Stop();
+			MusicSource.clip = clip;
+			if( clip != null )
+				MusicSource.Play();
+		}
+
 		public static void SetMusicPitch( float pitch )
 		{
 			Instance.MusicSource.pitch = pitch;

@@ -493,6 +493,7 @@ namespace UnityEngine
 			Time.timeSinceLevelLoad += Time.deltaTime;
 			Time.unscaledTime += seconds;
 			Time.realtimeSinceStartup += seconds;
+			AudioSource.Advance( seconds );
 			for( int i = 0; i < starting.Count; i++ )
 			{
 				Component c = starting[ i ];

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's effects (ParticleSystem, AudioSource, AudioClip, Animator): written from how src/ calls them.
-// Plain: particles are a list that Emit fills and Simulate ages; audio only keeps its state; Animator records triggers.
+// Plain: particles are a list that Emit fills and Simulate ages; audio keeps its state and a playing source's position moves with the frames; Animator records triggers.
 using System;
 using System.Collections.Generic;
 
@@ -100,6 +100,14 @@ namespace UnityEngine
 		}
 
 		public void PlayOneShot( AudioClip clip, float volumeScale = 1 ) { OneShots.Add( clip ); }
+
+		// The host's frame step: a playing source's position moves on by the frame's seconds, wrapping at the clip's end.
+		internal static void Advance( float seconds )
+		{
+			foreach( AudioSource s in FindObjectsOfType<AudioSource>() )
+				if( s.isPlaying && s.isActiveAndEnabled && s.clip != null && s.clip.samples > 0 )
+					s.timeSamples = ( s.timeSamples + (int)Math.Round( s.clip.frequency * seconds ) ) % s.clip.samples;
+		}
 	}
 
 	public partial class Animator : Behaviour

@@ -269,7 +269,7 @@ namespace Skeletomb.Tests
 			Assert.Empty( calls );
 		}
 
-		// the end-credits scene of a started game: 48 s of music playing at 0.5125 of it
+		// the end-credits scene of a started game: 48 s of music, playing from its start
 		static Party Credits()
 		{
 			Add<ThisGame>().StartGame();
@@ -278,7 +278,7 @@ namespace Skeletomb.Tests
 			var a = Add<AudioManager>();
 			a.MusicSource = a.gameObject.AddComponent<AudioSource>();
 			a.MusicSource.clip = new AudioClip( "song", 48000, 1000 );
-			a.MusicSource.timeSamples = 24600;
+			a.MusicSource.Play();
 			return Add<Party>();
 		}
 
@@ -287,7 +287,7 @@ namespace Skeletomb.Tests
 		{
 			var p = Credits();
 			Assert.True( Singleton<HUD>.Instance.CreditsPage.activeSelf );
-			Host.Step();
+			Host.Step( 0.1f, 246 );
 			Assert.Equal( 0.3f, p.MeasureProgress, 3 );
 			Assert.Equal( 0.2f, p.BeatProgress, 3 );
 			Assert.Equal( 0.2f, p.Beat2Progress, 3 );

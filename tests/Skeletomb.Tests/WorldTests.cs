@@ -196,6 +196,27 @@ namespace Skeletomb.Tests
 		}
 
 		[Fact]
+		public void AudioManager_PlaysEachStagesThemeMusic()
+		{
+			WorldTheme a = Theme( 1, "A" ), b = Theme( 1, "B" );
+			a.BackgroundMusicAsset = ScriptableObject.CreateInstance<AudioAsset>();
+			a.BackgroundMusicAsset.Clip = new AudioClip( "crypt", 60000, 1000 );
+			b.BackgroundMusicAsset = ScriptableObject.CreateInstance<AudioAsset>();
+			b.BackgroundMusicAsset.Clip = new AudioClip( "forest", 60000, 1000 );
+			WorldBuilder w = World( GameModes.Adventure, a, b );
+			w.StagesPerWorldAdventure = 2;
+			Game( w );
+			AudioManager audio = w.gameObject.AddComponent<AudioManager>();
+			AudioSource music = audio.MusicSource = w.gameObject.AddComponent<AudioSource>();
+			ThisGame.Instance.NewGame( 0 );
+			Host.Step( 0.5f );
+			w.LoadNextStage();
+			Assert.Equal( ("crypt", 500), (music.clip.name, music.timeSamples) );
+			w.LoadNextStage();
+			Assert.Equal( ("forest", true), (music.clip.name, music.isPlaying) );
+		}
+
+		[Fact]
 		public void Chaos_StacksSeedsAndDerivesChildSeeds()
 		{
 			UnityEngine.Random.seed = 3;
