@@ -1,18 +1,18 @@
+using UnityEngine;
+
 namespace Skeletomb
 {
 	public class SceneSelector : Singleton<SceneSelector>
 	{
 		public enum Scenes
 		{
-			Game,
-			Unlock
+			Game
 		}
 
-		public Scenes CurrentScene { get; private set; }
-
+		// the engine loads the scene of that name
 		public void SetScene( Scenes scene )
 		{
-			CurrentScene = scene;
+			Application.LoadLevel( scene.ToString() );
 		}
 	}
 }

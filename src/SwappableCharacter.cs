@@ -30,7 +30,7 @@ namespace Skeletomb
 			Visuals.localPosition = Vector3.zero;
 			Visuals.localRotation = Quaternion.identity;
 			Visuals.localScale = Vector3.one;
-			Limbs = GetComponentsInChildren<RestlessLimb> ();
+			Limbs = Visuals.GetComponentsInChildren<RestlessLimb> ();
 
 			CurrentCharacter = character;
 		}

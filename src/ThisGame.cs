@@ -38,6 +38,9 @@ namespace Skeletomb
 			if( player != null )
 			{
 				player.Character.Health.ResetHealth();
+				SwappableCharacter swappable = player.GetComponentInChildren<SwappableCharacter>();
+				if( swappable != null && Singleton<PlayerProgress>.Instance != null )
+					swappable.SetCharacter( Singleton<PlayerProgress>.Instance.SelectedCharacter );
 				Door entrance = Singleton<WorldBuilder>.Instance.CurrentStage.GetEntranceDoor();
 				if( entrance != null )
 					player.transform.position = entrance.transform.position;

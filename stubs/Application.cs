@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Application, Screen, SystemInfo, PlayerPrefs, Debug and RuntimePlatform: written from how src/ calls them.
-// Settings come from Host; PlayerPrefs live in a file under persistentDataPath (written by Save).
+// Settings come from Host; OpenURL and LoadLevel are recorded there (scenes are not written); PlayerPrefs live in a file under persistentDataPath (written by Save).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,6 +28,9 @@ namespace UnityEngine
 		}
 
 		public static void OpenURL( string url ) => Host.OpenedUrls.Add( url );
+
+		// scenes are not written: the host records the request
+		public static void LoadLevel( string name ) => Host.LoadedLevels.Add( name );
 	}
 
 	public static class Screen

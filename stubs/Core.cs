@@ -448,6 +448,7 @@ namespace UnityEngine
 		public static bool SupportsImageEffects = true;
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static readonly List<GameObject> StaticBatched = new List<GameObject>();
+		public static readonly List<string> LoadedLevels = new List<string>();
 		public static readonly string[] LayerNames = new string[ 32 ];
 
 		static Host()
@@ -576,6 +577,7 @@ namespace UnityEngine
 			SupportsImageEffects = true;
 			OpenedUrls.Clear();
 			StaticBatched.Clear();
+			LoadedLevels.Clear();
 			Array.Clear( LayerNames );
 			builtinLayers.CopyTo( LayerNames, 0 );
 			Random.seed = 0;

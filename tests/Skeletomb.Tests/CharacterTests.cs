@@ -562,16 +562,18 @@ namespace Skeletomb.Tests
 		public void SwappableCharacter_SwapsModelAndDrivesLimbs()
 		{
 			Player p = Game();
-			GameObject model = Host.NewPrefab( "knight" );
-			Host.NewPrefab( "arm", model.transform ).AddComponent<RestlessLimb>().JumpAngles = new Vector3( 90, 0, 0 );
-			SwappableCharacter s = Swap( p, model );
+			GameObject knight = Host.NewPrefab( "knight" ), frog = Host.NewPrefab( "frog" );
+			Host.NewPrefab( "arm", knight.transform ).AddComponent<RestlessLimb>();
+			Host.NewPrefab( "arm", knight.transform ).AddComponent<RestlessLimb>();
+			Host.NewPrefab( "leg", frog.transform ).AddComponent<RestlessLimb>().JumpAngles = new Vector3( 90, 0, 0 );
+			SwappableCharacter s = Swap( p, knight );
 			Host.Step();
-			s.SetCharacter( s.CurrentCharacter );
+			s.SetCharacter( frog.AddComponent<Unlockable>() );
 			Host.Step();
 			p.QuickUp();
 			Host.Step( 0.1f );
 			Assert.Equal( 1, s.transform.childCount );
-			Assert.Equal( 45, s.Limbs[ 0 ].transform.localEulerAngles.x, 1 );
+			Assert.Equal( 45, Assert.Single( s.Limbs ).transform.localEulerAngles.x, 1 );
 		}
 
 		[Fact]

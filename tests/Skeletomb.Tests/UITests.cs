@@ -127,8 +127,7 @@ namespace Skeletomb.Tests
 		[Fact]
 		public void UnlockScene_ShowsSpinsZoomsThenReturnsToGame()
 		{
-			var scenes = Add<SceneSelector>();
-			scenes.SetScene( SceneSelector.Scenes.Unlock );
+			Add<SceneSelector>();
 			var unlock = Add<UnlockScene>();
 			unlock.ZoomCurve = unlock.SpinCurve = AnimationCurve.Linear( 0, 0, 1, 1 );
 			unlock.DisplayParent = new GameObject().transform;
@@ -146,10 +145,10 @@ namespace Skeletomb.Tests
 			Assert.Equal( 135, shown.localEulerAngles.y, 2 );
 			Assert.Equal( 8, ortho.OrthographicSize, 4 );
 			Assert.True( unlock.Background.localScale == Vector3.one * 0.25f );
-			Assert.Equal( SceneSelector.Scenes.Unlock, scenes.CurrentScene );
+			Assert.Empty( Host.LoadedLevels );
 			Host.Step( 1.5f, 2 );
 			Assert.Equal( 2, ortho.OrthographicSize );
-			Assert.Equal( SceneSelector.Scenes.Game, scenes.CurrentScene );
+			Assert.Equal( new[] { "Game" }, Host.LoadedLevels );
 		}
 
 		[Fact]

@@ -513,6 +513,17 @@ namespace Skeletomb.Tests
 			Assert.NotSame( first, w.CurrentTheme );
 		}
 
+		[Fact]
+		public void ThisGame_NewGameDressesThePlayerAsTheSelectedCharacter()
+		{
+			WorldBuilder w = World( GameModes.Adventure, Theme( 1, "A" ) );
+			SwappableCharacter model = new GameObject( "Model" ).AddComponent<SwappableCharacter>();
+			model.transform.SetParent( Game( w ).transform );
+			PlayerProgress.Instance.SelectedCharacter = Host.NewPrefab( "Frog" ).AddComponent<Unlockable>();
+			ThisGame.Instance.NewGame( 0 );
+			Assert.Equal( "Frog(Clone)", model.Visuals.name );
+		}
+
 		// an exit segment: its door's trigger takes the player on to the next stage
 		static GameObject ExitRoom()
 		{
