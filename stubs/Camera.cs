@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's rendering side (Camera, Light, Graphics, GUI, Gizmos, RenderSettings, QualitySettings,
 // StaticBatchingUtility, UnityEngine.Rendering enums): written from how src/ calls them. Projection is real; drawing is plain (nothing is drawn).
 using System;
+using System.Reflection;
 
 namespace UnityEngine.Rendering
 {
@@ -79,10 +80,14 @@ namespace UnityEngine
 		// picture in turn, the last one writing to the target (null: the screen).
 		public void Render()
 		{
-			var effects = new System.Collections.Generic.List<Component>();
-			foreach( Component c in gameObject.comps )
-				if( c.on && Host.SupportsImageEffects && Host.Find( c.GetType(), "OnRenderImage", 2 ) != null )
-					effects.Add( c );
+			var effects = new System.Collections.Generic.List<(Component, MethodInfo)>();
+			if( Host.SupportsImageEffects )
+				foreach( Component c in gameObject.comps )
+				{
+					MethodInfo m = c.on ? Host.Find( c.GetType(), "OnRenderImage", 2 ) : null;
+					if( m != null )
+						effects.Add( ( c, m ) );
+				}
 			if( effects.Count == 0 )
 			{
 				if( targetTexture != null )
@@ -96,7 +101,7 @@ namespace UnityEngine
 			for( int i = 0; i < effects.Count; i++ )
 			{
 				RenderTexture to = i == effects.Count - 1 ? targetTexture : new RenderTexture( pixelWidth, pixelHeight, 24 );
-				Host.Call( effects[ i ], Host.Find( effects[ i ].GetType(), "OnRenderImage", 2 ), new object[] { from, to } );
+				Host.Call( effects[ i ].Item1, effects[ i ].Item2, new object[] { from, to } );
 				from = to;
 			}
 		}
