@@ -16,6 +16,12 @@ namespace Skeletomb
 				Singleton<WorldBuilder>.Instance.OnLevelLoaded.AddListener( OnLevelLoaded );
 		}
 
+		private void OnDisable()
+		{
+			if( Singleton<WorldBuilder>.Instance != null )
+				Singleton<WorldBuilder>.Instance.OnLevelLoaded.RemoveListener( OnLevelLoaded );
+		}
+
 		// The loaded stage's theme's music plays, going on where the next stage has the same.
 		private void OnLevelLoaded()
 		{

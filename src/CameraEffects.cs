@@ -70,7 +70,7 @@ namespace Skeletomb {
 		private void OnEnable() {
 			imageEffectsSupported = SystemInfo.supportsImageEffects;
 			if (CameraShaker == null) CameraShaker = GetComponent<CameraShaker>();
-			effectIndex = ((int)EffectType) - 1;
+			effectIndex = (int)EffectType;
 			if (EffectType == EffectTypes.Random) {
 				effectIndex = UnityEngine.Random.Range(2, (int)EffectTypes.MAX);
 			}

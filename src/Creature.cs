@@ -44,7 +44,7 @@ namespace Skeletomb
 			Character = GetComponent<Character>();
 			Health = GetComponent<Health>();
 			NonRageDuration = Health.DamageDelay;
-			Seeker = gameObject.AddComponent<Seeker>();
+			if( Seeker == null ) Seeker = gameObject.AddComponent<Seeker>();
 			Seeker.pathCallback += OnPathCalculated;
 			Health.OnDamage.AddListener( OnDamage );
 			Health.OnKill.AddListener( OnKill );

@@ -22,6 +22,12 @@ namespace Skeletomb
 			OnLevelLoaded();
 		}
 
+		void OnDisable()
+		{
+			if (Singleton<WorldBuilder>.Instance != null)
+				Singleton<WorldBuilder>.Instance.OnLevelLoaded.RemoveListener(OnLevelLoaded);
+		}
+
 		public void SetEnvironment(GameObject prefab)
 		{
 			//Don't do anything if it hasn't changed.
@@ -32,12 +38,12 @@ namespace Skeletomb
 			if (CurrentEnvironment != null)
 				DestroyImmediate(CurrentEnvironment.gameObject);
 
+			CurrentEnvironmentPrefab = prefab;
 			//Don't set an environment
 			if (prefab == null)
 				return;
 
 			//Set and re-initialize the environment from the given prefab
-			CurrentEnvironmentPrefab = prefab;
 			CurrentEnvironment = Spawn.InstantiatePrefab(prefab).GetComponent<Environment>();
 			CurrentEnvironment.transform.SetParent (EnvironmentParent, true);
 		}

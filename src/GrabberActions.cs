@@ -22,6 +22,7 @@ namespace Skeletomb
         {
             if (grabbing != null) {
                 grabbing.SetGrabbed(false);
+                grabbing = null;
             }
         }
     }

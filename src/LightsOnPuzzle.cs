@@ -37,7 +37,7 @@ namespace Skeletomb
 			if (length <= 0)
 				return; //no buttons!
 
-			int width = Mathf.RoundToInt(Mathf.Sqrt(length));
+			int width = (int)Mathf.Sqrt(length);
 			if (width <= 0)
 				return; //no buttons!
 			

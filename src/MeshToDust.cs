@@ -39,7 +39,7 @@ namespace Skeletomb
 
             if (renderer != null)
             {
-                materials = renderer.materials;
+                materials = renderer.sharedMaterials;
             }
 
             var tx = particleSystem.transform.position;
@@ -69,7 +69,7 @@ namespace Skeletomb
                     for (var j = 0; j < Mathf.RoundToInt(areaI * count); ++j)
                     {
                         var r = Vector3.Lerp(Vector3.Lerp(a, b, Random.value), c, Random.value);
-                        var rw = particleSystem.transform.TransformPoint(r);
+                        var rw = renderer.transform.TransformPoint(r);
                         var vel = (rw - tx);
                         vel.y = 0.0f;
                         vel = vel.normalized * particleSystem.startSpeed * Random.value;

@@ -14,7 +14,7 @@ namespace Skeletomb
 
 		void Update() 
 		{
-		    if (ps.isPlaying == false || ps.particleCount <= 0)
+		    if (ps.isPlaying == false && ps.particleCount <= 0)
             {
                 Destroy(gameObject);
             }

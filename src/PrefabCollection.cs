@@ -271,7 +271,7 @@ namespace Skeletomb
 				}
 
 				i += entry.Chance;
-				if (i >= rand)
+				if (i > rand)
 				{
 					//NOTE: could return null if PrefabEntry selected was nothing, or if we couldn't get a PrefabEntry because its a nested collection that had no children
 					//      leaving this happen is just more variety for the game

@@ -32,7 +32,7 @@ namespace Skeletomb
 		{
 			this.CountX = CountX;
 			this.CountY = CountY;
-			this.GetCollection = (int x, int y)=>{return collection;};
+			this.GetCollection = (int x, int y)=>{return inBounds(x, y) ? collection : null;};
 			this.GetOffset = GetOffset;
 
 			Init ();

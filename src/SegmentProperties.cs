@@ -65,7 +65,7 @@ namespace Skeletomb
         {
             get
             {
-                return LeftSide == null;
+                return LeftSide != null;
             }
         }
 
@@ -73,7 +73,7 @@ namespace Skeletomb
         {
             get
             {
-                return RightSide == null;
+                return RightSide != null;
             }
         }
 

@@ -16,6 +16,11 @@ namespace Skeletomb
         [Range(0, 1)]
         public float DamageVelocityRatio = 1;
 
+        void OnEnable()
+        {
+            lastPositionA = transform.position;
+        }
+
         void LateUpdate()
         {
             float deltaTime = Time.deltaTime;

@@ -251,6 +251,8 @@ namespace Skeletomb
 				try
 				{
 					int forcedLayer = LayerMask.NameToLayer(ForcedLayerName);
+					if (forcedLayer < 0)
+						throw new System.ArgumentException(ForcedLayerName);
 					Transform[] spawnedTransforms = spawnedGameObject.GetComponentsInChildren<Transform>();
 					foreach (Transform spawnedTransform in spawnedTransforms)
 					{

@@ -20,14 +20,14 @@ namespace Skeletomb
 
       int maxTries = 10;
 
+      if (!Application.isPlaying)
+      {
+        System.DateTime dt = System.DateTime.UtcNow;
+        UnityEngine.Random.seed = dt.Second * 1000 + dt.Millisecond;
+      }
+
       while (true)
       {
-        if (!Application.isPlaying)
-        {
-          System.DateTime dt = System.DateTime.UtcNow;
-          UnityEngine.Random.seed = dt.Second * 1000 + dt.Millisecond;
-        }
-
         if (countX < 3 || countY < 3)
           return null;
 

@@ -13,7 +13,7 @@ namespace Skeletomb
 			if (particle != null)
 			{
 				for (int i = 0; i < 10; i++)
-					particle.Simulate(this.SimulatedDuration/10f);
+					particle.Simulate(this.SimulatedDuration/10f, true, false);
 				particle.Play();
 			}
 		}

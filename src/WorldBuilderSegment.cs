@@ -100,14 +100,14 @@ namespace Skeletomb
                 WorldTheme.Push(Stage.Theme.SideTheme);
             }
 
-            if (!InstanceProperties.HasLeftSide)
+            if (InstanceProperties.HasLeftSide)
             {
                 GameObject sidePrefab = Stage.Theme.LeftSides.RandomPrefab(null);
                 Vector3 sidePosition = sidePrefab.GetComponent<SegmentProperties>().SnapLeftPosition(InstanceProperties);
                 SegmentProperties spawnedSplit = SpawnSegment(sidePrefab, sidePosition, Quaternion.identity);
                 spawnedSplit.transform.SetParent(InstanceProperties.transform, true);
             }
-            if (!InstanceProperties.HasRightSide)
+            if (InstanceProperties.HasRightSide)
             {
                 GameObject sidePrefab = Stage.Theme.RightSides.RandomPrefab(null);
                 Vector3 sidePosition = sidePrefab.GetComponent<SegmentProperties>().SnapRightPosition(InstanceProperties);

@@ -39,9 +39,14 @@ namespace UnityEngine
 			particles.Add( new Particle { position = position, velocity = velocity, size = size, lifetime = lifetime, color = color } );
 		}
 
-		// Fast-forwards t seconds: particles move and age (dead ones go), and emissionRate * t new ones are born.
-		public void Simulate( float t )
+		// Fast-forwards t seconds, from the start when restart: particles move and age (dead ones go), and emissionRate * t new ones are born.
+		public void Simulate( float t, bool withChildren = true, bool restart = true )
 		{
+			if( restart )
+			{
+				particles.Clear();
+				time = toEmit = 0;
+			}
 			time += t;
 			for( int i = particles.Count - 1; i >= 0; i-- )
 			{

@@ -110,8 +110,10 @@ namespace Skeletomb.Tests
 			CameraFader fader = Add<CameraFader>();
 			fader.gameObject.AddComponent<FadeManager>().CameraFader = fader;
 			CameraEffects effects = GameCamera().GetComponent<CameraEffects>();
+			effects.EffectType = CameraEffects.EffectTypes.Glitch;
 			effects.EffectAmount = 0.8f;
 			Host.Step();
+			Assert.Equal( CameraEffects.EffectTypes.Glitch, effects.ActualEffectType );
 			Assert.Equal( 0.4f, effects.CameraShaker.ShakeAmount );
 			Assert.Equal( new Color( 1, 1, 1, 0.8f ), GUI.color );
 			effects.EffectAmount = 0;
@@ -329,6 +331,7 @@ namespace Skeletomb.Tests
 			tex.SetPixels( new[] { Color.red, Color.red, Color.red, Color.blue } );
 			body.sharedMaterial = new Material( (Shader)null ) { mainTexture = tex };
 			dust.RendererParent = body.transform;
+			dust.transform.position = Vector3.left * 5;
 			ParticleSystem ps = dust.GetComponent<ParticleSystem>();
 			ps.Stop();
 			dust.Play();
@@ -359,6 +362,10 @@ namespace Skeletomb.Tests
 			Host.Step();
 			Assert.True( fx );
 			ps.Stop();
+			Host.Step();
+			Assert.True( fx );
+			ps.emissionRate = 0;
+			ps.Simulate( 1, true, false );
 			Host.Step();
 			Assert.False( fx );
 		}

@@ -295,6 +295,7 @@ namespace Skeletomb.Tests
 			Assert.Equal( 10, PlayerProgress.Instance.Score );
 			Assert.Equal( 1, Count( "loot" ) );
 			Assert.Same( c.gameObject, PoolManager.Instance.Instantiate( prefab ) );
+			Assert.Single( c.GetComponents<Pathfinding.Seeker>() );
 		}
 
 		[Fact]

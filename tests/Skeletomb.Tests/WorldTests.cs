@@ -263,6 +263,9 @@ namespace Skeletomb.Tests
 			Assert.DoesNotContain( cells, k => k.e == wall && map.IsSafe( k.x, k.y ) || k.e == torch && k.x != 2 || k.e != null && k.x > 2 );
 			Assert.Contains( cells, k => k.e == torch );
 			Assert.Contains( cells, k => k.e == wall );
+			c.PrefabEntries = new[] { torch };
+			map = new PrefabMap( 3, 3, c, ( x, y ) => Vector3.zero );
+			Assert.Equal( new[] { 2, 2, 2 }, Enumerable.Range( 0, 9 ).Where( i => map.GetEntry( i % 3, i / 3 ) == torch ).Select( i => i % 3 ) );
 		}
 
 		[Fact]
@@ -352,6 +355,7 @@ namespace Skeletomb.Tests
 			float[] heights = { -0.5f, -0.5f, 0, 0.5f, 0.5f };
 			for( int y = 0; y < 5; y++ )
 				Assert.True( Has( g, 4, heights[ y ], y ) );
+			Assert.Equal( 16, Fill<SpawnGridSteps>( 4, s => s.RandomizeSteps = true ).transform.childCount );
 		}
 
 		[Fact]
@@ -421,6 +425,7 @@ namespace Skeletomb.Tests
 			Transform s = built.transform.Find( "Side(Clone)" );
 			Assert.Equal( new Vector3( -3, 0, 1 ), s.position );
 			Assert.Equal( 1, Count( w, "Side(Clone)" ) );
+			Assert.True( built.HasLeftSide && !built.HasRightSide );
 		}
 
 		[Fact]
@@ -493,6 +498,11 @@ namespace Skeletomb.Tests
 			Assert.True( first == null );
 			Assert.Equal( ("EnvB(Clone)", m.transform, 5f), (m.CurrentEnvironment.name, m.CurrentEnvironment.transform.parent, m.CurrentEnvironment.transform.position.z) );
 			Assert.Equal( Color.green, Shader.GetGlobalColor( "_SkelefogColor" ) );
+			GameObject envA = a.Environments.PrefabEntries[ 0 ].Prefab;
+			m.SetEnvironment( envA );
+			m.SetEnvironment( null );
+			m.SetEnvironment( envA );
+			Assert.True( m.CurrentEnvironment );
 		}
 
 		[Fact]
