@@ -34,7 +34,7 @@ namespace Skeletomb
         ret = new bool[countX, countY];
 
         // row by row, generate a pattern.
-        int x = startX >= 0 ? startX : UnityEngine.Random.Range(1, countX - 1);
+        int x = startX >= 0 ? Mathf.Min(startX, countX - 2) : UnityEngine.Random.Range(1, countX - 1);
 
         int y = 0;
 

@@ -62,7 +62,7 @@ namespace Skeletomb
       if (RandomizeSteps)
       {
         randomStepMap = SpawnGridPath.BuildMap(
-          this.Parent.CountX, this.Parent.CountY, 4, Mathf.Min(5, this.Parent.CountX - 2));
+          this.Parent.CountX, this.Parent.CountY, 4, 5);
       }
 
       if (this.RoomHeightSetsStepZX || this.RoomHeightSetsStepYY)
