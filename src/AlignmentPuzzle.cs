@@ -52,14 +52,14 @@ namespace Skeletomb
 					for (int i = 0; i < correctStates.Length; i++) 
 					{
 						correctStates[i] = Random.Range(0,2) == 0;
-						bool allZero = false;
-						while(!allZero)
+						bool anyNonZero = false;
+						while(!anyNonZero)
 						{
 							for (int j = 0; j < PuzzleSteps.Length; j++) 
 							{
 								incorrectOffsets[i,j] = Random.Range(-1,2);
 								if (incorrectOffsets[i,j] != 0)
-									allZero = true;
+									anyNonZero = true;
 							}
 						}
 					}
@@ -120,9 +120,9 @@ namespace Skeletomb
 
 			if (IsSolved())
 			{
-				foreach (var puzzle in Switches)
+				foreach (var puzzleSwitch in Switches)
 				{
-					puzzle.DisableSwitch();
+					puzzleSwitch.DisableSwitch();
 				}
 				if (OnSolved != null)
 					OnSolved.Invoke ();

@@ -194,9 +194,9 @@ namespace Skeletomb
 					}
 
 					delta.y = 0.0f; // HACK: Again to remove height error
-					float sqrDistance = ( ( targetWasSpotted == true ) ? MemoryRange : VisualRange ) + 0.5f;
+					float spotRange = ( ( targetWasSpotted == true ) ? MemoryRange : VisualRange ) + 0.5f;
 					bool isOutsideOfMinimum = sqrDistanceToPlayer > minSqr;
-					targetWasSpotted = ( isOutsideOfMinimum && sqrDistanceToPlayer < ( sqrDistance * sqrDistance ) ) || IsRaging == true;
+					targetWasSpotted = ( isOutsideOfMinimum && sqrDistanceToPlayer < ( spotRange * spotRange ) ) || IsRaging == true;
 					if( isOutsideOfMinimum == false )
 					{
 						Character.Turn( deltaNoDepth );

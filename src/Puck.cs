@@ -69,16 +69,16 @@ namespace Skeletomb
                 Kill();
 
             Vector3 size = ColliderBounds.size;
-            Vector3 x = center + sweepDirection.Multiply(size) * 0.5f;
-            float num = (x - center).magnitude;
+            Vector3 leadingEdge = center + sweepDirection.Multiply(size) * 0.5f;
+            float rayLength = (leadingEdge - center).magnitude;
 
             Ray ray = new Ray(center, sweepDirection);
 
             RaycastHit raycastHit;
-            if (Physics.Raycast(ray, out raycastHit, num, Singleton<LayerManager>.Instance.SolidMask))
+            if (Physics.Raycast(ray, out raycastHit, rayLength, Singleton<LayerManager>.Instance.SolidMask))
             {
-                Debug.DrawLine(ray.origin, ray.origin + ray.direction * num, Color.red, 0.5f);
-                moveBy += (raycastHit.point - x);
+                Debug.DrawLine(ray.origin, ray.origin + ray.direction * rayLength, Color.red, 0.5f);
+                moveBy += (raycastHit.point - leadingEdge);
                 reverse = !reverse;
 
                 if (Time.timeSinceLevelLoad - lastBounceTime < 0.25f)
@@ -101,13 +101,13 @@ namespace Skeletomb
             }
             else
             {
-                Debug.DrawLine(ray.origin, ray.origin + ray.direction * num, Color.red, 0.5f);
+                Debug.DrawLine(ray.origin, ray.origin + ray.direction * rayLength, Color.red, 0.5f);
             }
 
             ray.origin += Vector3.up * (ScanHeight - size.y / 2f);
             ray.direction = Vector3.down;
-            num = ScanHeight + 0.01f;
-            if (Physics.Raycast(ray, out raycastHit, num, Singleton<LayerManager>.Instance.SolidMask))
+            rayLength = ScanHeight + 0.01f;
+            if (Physics.Raycast(ray, out raycastHit, rayLength, Singleton<LayerManager>.Instance.SolidMask))
             {
                 Debug.DrawLine(ray.origin, ray.origin + ray.direction * raycastHit.distance, Color.yellow, 0.5f);
                 VelocityY = BounceVelocity + Random.value * RandomBounceVelocity;
@@ -116,7 +116,7 @@ namespace Skeletomb
             }
             else
             {
-                Debug.DrawLine(ray.origin, ray.origin + ray.direction * num, Color.blue, 0.5f);
+                Debug.DrawLine(ray.origin, ray.origin + ray.direction * rayLength, Color.blue, 0.5f);
                 airCounter++;
                 if (airCounter > 3)
                     VelocityY += Physics.gravity.y * GravityRatio * Time.deltaTime;

@@ -15,11 +15,11 @@ namespace Skeletomb
     {
       float inc = 360f / (float)Quantize;
 
-      float r1 = RotateY ? Random.Range(0, Quantize) * inc : 0;
-      float r2 = RotateX ? Random.Range(0, Quantize) * inc : 0;
-      float r3 = RotateZ ? Random.Range(0, Quantize) * inc : 0;
+      float yAngle = RotateY ? Random.Range(0, Quantize) * inc : 0;
+      float xAngle = RotateX ? Random.Range(0, Quantize) * inc : 0;
+      float zAngle = RotateZ ? Random.Range(0, Quantize) * inc : 0;
 
-      transform.Rotate(r2, r1, r3, Space.Self);
+      transform.Rotate(xAngle, yAngle, zAngle, Space.Self);
     }
   }
 }

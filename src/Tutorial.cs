@@ -123,7 +123,7 @@ namespace Skeletomb
 			}
 			currentStep = step;
 
-			int textAltPrefix = 0; // 1 'Alt', 2 'Alt2', 3 .. 'Alt3'
+			int textAltSuffix = 0; // 1 'Alt', 2 'Alt2', 3 .. 'Alt3'
 			switch (step)
 			{
 			case 0:
@@ -137,19 +137,19 @@ namespace Skeletomb
 				case TapBehaviours.Attack:
 				{
 					VisualAnimator.SetTrigger("SwipeUp");
-					textAltPrefix = 1;
+					textAltSuffix = 1;
 					break;
 				}
 				case TapBehaviours.ScreenEdge:
 				{
-					textAltPrefix = 2;
+					textAltSuffix = 2;
 					VisualPanel.gameObject.SetActive(false);
 					break;
 				}
 				case TapBehaviours.DPadBottomRight:
 				case TapBehaviours.DPadBottomLeft:
 				{
-					textAltPrefix = 3;
+					textAltSuffix = 3;
 					VisualPanel.gameObject.SetActive(false);
 					DPadPulseImages = new Image[]
 					{
@@ -175,13 +175,13 @@ namespace Skeletomb
 				{
 				case TapBehaviours.ScreenEdge:
 				{
-					textAltPrefix = 2;
+					textAltSuffix = 2;
 					break;
 				}
 				case TapBehaviours.DPadBottomRight:
 				case TapBehaviours.DPadBottomLeft:
 				{
-					textAltPrefix = 3;
+					textAltSuffix = 3;
 					VisualPanel.gameObject.SetActive(false);
 					DPadPulseImages = new Image[]
 					{
@@ -216,7 +216,7 @@ namespace Skeletomb
 				if (Singleton<GameSettings>.Instance.TapBehaviour == TapBehaviours.Attack)
 				{
 					VisualAnimator.SetTrigger("Tap");
-					textAltPrefix = 1;
+					textAltSuffix = 1;
 				}
 				else
 				{
@@ -258,7 +258,7 @@ namespace Skeletomb
 			if (UseText)
 			{
 				string suffix = string.Empty;
-				switch (textAltPrefix)
+				switch (textAltSuffix)
 				{
 				case 1:
 				{

@@ -59,21 +59,21 @@ namespace Skeletomb
             {
                 return Current;
             }
-            SegmentProperties splitProp = t.GetComponentInParent<SegmentProperties>();
-            if (splitProp)
+            SegmentProperties segmentProperties = t.GetComponentInParent<SegmentProperties>();
+            if (segmentProperties)
             {
-                return splitProp.Segment;
+                return segmentProperties.Segment;
             }
             return null;
         }
 
         SegmentProperties SpawnSegment(GameObject prefab, Vector3 position, Quaternion rotation)
         {
-            SegmentProperties spawnedSplit = (UnityEngine.Object.Instantiate(prefab, position, rotation) as GameObject).GetComponent<SegmentProperties>();
-            Spawn.FireGlobalOnSpawned(prefab, spawnedSplit.gameObject);
-            spawnedSplit.Segment = this;
-            spawnedSplit.transform.SetParent(this.Stage.Builder.transform);
-            return spawnedSplit;
+            SegmentProperties spawnedSegment = (UnityEngine.Object.Instantiate(prefab, position, rotation) as GameObject).GetComponent<SegmentProperties>();
+            Spawn.FireGlobalOnSpawned(prefab, spawnedSegment.gameObject);
+            spawnedSegment.Segment = this;
+            spawnedSegment.transform.SetParent(this.Stage.Builder.transform);
+            return spawnedSegment;
         }
 
         public void Load()
@@ -104,15 +104,15 @@ namespace Skeletomb
             {
                 GameObject sidePrefab = Stage.Theme.LeftSides.RandomPrefab(null);
                 Vector3 sidePosition = sidePrefab.GetComponent<SegmentProperties>().SnapLeftPosition(InstanceProperties);
-                SegmentProperties spawnedSplit = SpawnSegment(sidePrefab, sidePosition, Quaternion.identity);
-                spawnedSplit.transform.SetParent(InstanceProperties.transform, true);
+                SegmentProperties spawnedSegment = SpawnSegment(sidePrefab, sidePosition, Quaternion.identity);
+                spawnedSegment.transform.SetParent(InstanceProperties.transform, true);
             }
             if (InstanceProperties.HasRightSide)
             {
                 GameObject sidePrefab = Stage.Theme.RightSides.RandomPrefab(null);
                 Vector3 sidePosition = sidePrefab.GetComponent<SegmentProperties>().SnapRightPosition(InstanceProperties);
-                SegmentProperties spawnedSplit = SpawnSegment(sidePrefab, sidePosition, Quaternion.identity);
-                spawnedSplit.transform.SetParent(InstanceProperties.transform, true);
+                SegmentProperties spawnedSegment = SpawnSegment(sidePrefab, sidePosition, Quaternion.identity);
+                spawnedSegment.transform.SetParent(InstanceProperties.transform, true);
             }
 
             if (this.Stage.Theme.SideTheme != null)

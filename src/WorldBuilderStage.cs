@@ -175,9 +175,9 @@ namespace Skeletomb
         {
             CurrentlyLoading = this;
             Chaos.PushSeed(Seed);
-            foreach (WorldBuilderSegment split in this.Segments)
+            foreach (WorldBuilderSegment segment in this.Segments)
             {
-                split.Load();
+                segment.Load();
             }
             Chaos.PopSeed();
             CurrentlyLoading = null;
@@ -186,9 +186,9 @@ namespace Skeletomb
         public void Unload()
         {
             CurrentlyLoading = this;
-            foreach (WorldBuilderSegment split in this.Segments)
+            foreach (WorldBuilderSegment segment in this.Segments)
             {
-                split.Unload();
+                segment.Unload();
             }
             CurrentlyLoading = null;
         }
