@@ -37,9 +37,9 @@ namespace Skeletomb
 		{
 			var campaign = this.Campaign;
 
-			if (campaign != null && UnityEngine.Advertisements.Advertisement.isSupported)
+			if (campaign != null && Advertisement.isSupported)
 			{
-				global::UnityEngine.Advertisements.Advertisement.Initialize(campaign.AppID);
+				Advertisement.Initialize(campaign.AppID);
 			}
 		}
 

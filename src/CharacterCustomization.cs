@@ -77,7 +77,7 @@ namespace Skeletomb {
 	                this.hasSetupMaterials = true;
 	                if (material == null) {
 	                    Material originalMaterial = renderers[0].sharedMaterial;
-	                    material = GameObject.Instantiate(originalMaterial) as Material;
+	                    material = GameObject.Instantiate(originalMaterial);
 	                }
 	                material.name = "Custom Character Material";
 

@@ -91,7 +91,7 @@ namespace Skeletomb
 
             var p = particleSystem.particleCount;
             var pr = new ParticleSystem.Particle[p];
-            var count2 = particleSystem.GetParticles(pr);
+            particleSystem.GetParticles(pr);
             var localToWorld = transform.localToWorldMatrix;
 
             // Sync

@@ -66,14 +66,11 @@ namespace Skeletomb
 
 		public void Update()
 		{
-			Vector3 oldDelta = Vector3.zero;
-
 			Vector3 newPosition = GetWorldPosition();
 			Vector3 delta = newPosition - worldPosition;
-			oldDelta = delta;
 			worldPosition = newPosition;
 
-			movementDelta = oldDelta;
+			movementDelta = delta;
 		}
 	}
 }

@@ -18,8 +18,7 @@ namespace Skeletomb
 
         public void RefreshValues()
         {
-            float aspectRatio = orthoCamera.aspect;
-            aspectRatio = (float)orthoCamera.pixelWidth / (float)orthoCamera.pixelHeight;
+            float aspectRatio = (float)orthoCamera.pixelWidth / (float)orthoCamera.pixelHeight;
             var targetOrthoSize = aspectRatio >= 1 ? OrthographicSize : OrthographicSize / aspectRatio;
             if (orthoCamera.orthographicSize != targetOrthoSize)
             {

@@ -15,7 +15,7 @@ namespace Skeletomb
 			yield return new WaitForFixedUpdate();
 			Ray ray = new Ray (transform.position + Vector3.up, Vector3.down);
 			RaycastHit hit;
-			if (Physics.Raycast (ray, out hit, 2f, (int)Singleton<LayerManager>.Instance.LevelMask))
+			if (Physics.Raycast (ray, out hit, 2f, Singleton<LayerManager>.Instance.LevelMask))
 			{
 				transform.position = hit.point;
 			}

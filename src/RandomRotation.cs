@@ -13,7 +13,7 @@ namespace Skeletomb
 
     void Awake()
     {
-      float inc = 360f / (float)Quantize;
+      float inc = 360f / Quantize;
 
       float yAngle = RotateY ? Random.Range(0, Quantize) * inc : 0;
       float xAngle = RotateX ? Random.Range(0, Quantize) * inc : 0;

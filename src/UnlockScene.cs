@@ -23,7 +23,7 @@ namespace Skeletomb
 			//Destroy the previoud object
 			foreach (Transform child in DisplayParent)
 			{
-				Destroy((child as Transform).gameObject);
+				Destroy(child.gameObject);
 			}
 
 			cameraOrtho = GetComponentInChildren<OrthographicSquare>();
