@@ -72,7 +72,7 @@ namespace Skeletomb {
 			if (CameraShaker == null) CameraShaker = GetComponent<CameraShaker>();
 			effectIndex = (int)EffectType;
 			if (EffectType == EffectTypes.Random) {
-				effectIndex = UnityEngine.Random.Range(2, (int)EffectTypes.MAX);
+				effectIndex = UnityEngine.Random.Range((int)EffectTypes.FIRST, (int)EffectTypes.MAX);
 			}
 
 			GameObject spiritObject = GameObject.Find("Spirit");
