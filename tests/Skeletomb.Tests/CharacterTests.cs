@@ -620,8 +620,8 @@ namespace Skeletomb.Tests
 			GameObject prefab = Host.NewPrefab( "hero" );
 			prefab.AddComponent<MeshRenderer>().sharedMaterial = mat;
 			prefab.AddComponent<CharacterCustomization>();
-			( (GameObject)Object.Instantiate( prefab ) ).GetComponent<CharacterCustomization>().IncrementSkin();
-			GameObject hero = (GameObject)Object.Instantiate( prefab );
+			Object.Instantiate( prefab ).GetComponent<CharacterCustomization>().IncrementSkin();
+			GameObject hero = Object.Instantiate( prefab );
 			Texture2D done = (Texture2D)hero.GetComponent<MeshRenderer>().sharedMaterial.mainTexture;
 			Assert.Equal( new[] { Color.red, Color.blue }, done.GetPixels() );
 			Assert.Equal( 1, SkelePrefs.GetInt( "Unlockable--skinColor" ) );

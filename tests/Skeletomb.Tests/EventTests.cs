@@ -13,7 +13,7 @@ namespace Skeletomb.Tests
 	public class EventTests : Scene
 	{
 		static readonly Action<Collider, Collider>[] Triggers = { Host.TriggerEnter, Host.TriggerStay, Host.TriggerExit };
-		static readonly Action<Collider, Collider>[] Collisions = { ( a, b ) => Host.CollisionEnter( a, b ), ( a, b ) => Host.CollisionStay( a, b ), ( a, b ) => Host.CollisionExit( a, b ) };
+		static readonly Action<Collider, Collider>[] Collisions = { Host.CollisionEnter, Host.CollisionStay, Host.CollisionExit };
 		string log = "";
 		readonly List<Component> got = new List<Component>();
 
