@@ -116,11 +116,11 @@ static class Program
 	}
 
 	// a segment (room, joint, entrance, exit or side) width cells wide: its SpawnGrid fills it with blocks along its length
-	static GameObject Segment( string name, int width, int length, int longer, GameObject block )
+	static GameObject Segment( string name, int width, int length, int lengthIncrease, GameObject block )
 	{
 		GameObject prefab = Host.NewPrefab( name );
 		SegmentProperties segment = prefab.AddComponent<SegmentProperties>();
-		segment.RandomLengthIncrease = longer;
+		segment.RandomLengthIncrease = lengthIncrease;
 		segment.Entrance = Connector( prefab, 0, 0 );
 		segment.Exit = Connector( prefab, 0, length );
 		segment.LeftSide = Connector( prefab, -width / 2.0f, 0 );

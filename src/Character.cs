@@ -73,7 +73,7 @@ namespace Skeletomb
 		{
 			LayerManager layers = Singleton<LayerManager>.Instance;
 			Grid.Data data = new Grid.Data();
-			direction = Axis( direction );
+			direction = MainAxis( direction );
 			data.Position = transform.position + direction * Grid.CellSize;
 			if( direction == Vector3.zero )
 				return data;
@@ -134,7 +134,7 @@ namespace Skeletomb
 			{
 				Begin( States.Attacking, AttackDuration );
 				OnAttack.Invoke( this );
-				data.Character.Health.Damage( 1, true, Axis( direction ), GetComponent<Creature>() != null ? DamageTypes.Baddie : DamageTypes.Default );
+				data.Character.Health.Damage( 1, true, MainAxis( direction ), GetComponent<Creature>() != null ? DamageTypes.Baddie : DamageTypes.Default );
 			}
 			else if( data.Action == Grid.Actions.Interact )
 			{
@@ -238,7 +238,7 @@ namespace Skeletomb
 			return false;
 		}
 
-		private static Vector3 Axis( Vector3 d )
+		private static Vector3 MainAxis( Vector3 d )
 		{
 			if( d.x == 0.0f && d.z == 0.0f )
 				return Vector3.zero;
