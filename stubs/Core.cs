@@ -868,7 +868,7 @@ namespace UnityEngine
 				return o;
 			}
 			var map = new Dictionary<Object, Object>();
-			GameObject copy = Dup( src, map );
+			GameObject copy = CopyTree( src, map );
 			foreach( var kv in map )
 				if( kv.Key is Component c )
 				{
@@ -893,7 +893,7 @@ namespace UnityEngine
 			return original is Component oc ? map[ oc ] : copy;
 		}
 
-		static GameObject Dup( GameObject s, Dictionary<Object, Object> map )
+		static GameObject CopyTree( GameObject s, Dictionary<Object, Object> map )
 		{
 			var g = new GameObject( s.objectName ) { tag = s.tag, layer = s.layer, activeSelfField = s.activeSelfField };
 			map[ s ] = g;
@@ -912,7 +912,7 @@ namespace UnityEngine
 			}
 			foreach( Transform k in s.transform.kids )
 			{
-				Transform d = Dup( k.go, map ).transform;
+				Transform d = CopyTree( k.go, map ).transform;
 				( d.par = g.transform ).kids.Add( d );
 			}
 			return g;
@@ -964,10 +964,10 @@ namespace UnityEngine
 		internal static void CopyFields( object from, object to, Dictionary<Object, Object> map, int depth )
 		{
 			foreach( FieldInfo f in Fields( to.GetType(), true ) )
-				f.SetValue( to, Dupe( f.GetValue( from ), map, depth ) );
+				f.SetValue( to, CopyValue( f.GetValue( from ), map, depth ) );
 		}
 
-		static object Dupe( object v, Dictionary<Object, Object> map, int depth )
+		static object CopyValue( object v, Dictionary<Object, Object> map, int depth )
 		{
 			if( v == null )
 				return null;
@@ -981,14 +981,14 @@ namespace UnityEngine
 				a = (Array)a.Clone();
 				if( !t.GetElementType().IsValueType && a.Rank == 1 )
 					for( int i = 0; i < a.Length; i++ )
-						a.SetValue( Dupe( a.GetValue( i ), map, depth ), i );
+						a.SetValue( CopyValue( a.GetValue( i ), map, depth ), i );
 				return a;
 			}
 			if( t.IsGenericType && t.GetGenericTypeDefinition() == typeof( List<> ) )
 			{
 				var l = (IList)Activator.CreateInstance( t );
 				foreach( object e in (IList)v )
-					l.Add( Dupe( e, map, depth ) );
+					l.Add( CopyValue( e, map, depth ) );
 				return l;
 			}
 			if( !t.IsClass || !Plain( t ) || depth >= 7 )

@@ -66,7 +66,7 @@ namespace UnityEngine
 		internal virtual bool Cast( Vector3 origin, Vector3 dir, float r, out float dist, out Vector3 point, out Vector3 normal )
 		{
 			Bounds b = bounds;
-			float[] o = V( origin ), d = V( dir ), lo = V( b.min ), hi = V( b.max ), n = new float[ 3 ];
+			float[] o = ToArray( origin ), d = ToArray( dir ), lo = ToArray( b.min ), hi = ToArray( b.max ), n = new float[ 3 ];
 			float enter = 0, exit = float.PositiveInfinity;
 			int axis = -1;
 			dist = 0;
@@ -116,7 +116,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		static float[] V( Vector3 v )
+		static float[] ToArray( Vector3 v )
 		{
 			return new[] { v.x, v.y, v.z };
 		}
