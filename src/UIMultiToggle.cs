@@ -39,13 +39,13 @@ namespace Skeletomb {
         private void RefreshSprite() {
             AttachedButton.image.sprite = this.StateSprites[state];
             if (DisabledImage != null) {
-                bool flag = false;
+                bool isDisabledState = false;
                 for (int i = 0; i < DisabledStates.Length; i++) {
                     if (DisabledStates[i] == state) {
-                        flag = true;
+                        isDisabledState = true;
                     }
                 }
-                DisabledImage.enabled = flag;
+                DisabledImage.enabled = isDisabledState;
             }
         }
 
